@@ -1,0 +1,71 @@
+using System;
+using System.Collections;
+using DorreVan.Common.Interfaces;
+
+namespace DorreVan.Common.ActionHandler
+{
+    public class ActionManager
+    {
+        private static Hashtable objArrayHandlers = new Hashtable();
+        
+        public static IActionHandler GetActionHandler(string actionType)
+        {
+            IActionHandler handler = (IActionHandler)  objArrayHandlers[actionType];
+            if(handler == null)
+            {
+                handler = CreateHandler(actionType);
+				if (handler != null)
+				{
+					objArrayHandlers.Add(actionType, handler);
+				}
+            }
+            return handler;
+        }
+
+        public static void RegisterActionHandler(string actionType, IActionHandler handler)
+        {
+            if (!objArrayHandlers.ContainsKey(actionType))
+            {
+                objArrayHandlers.Add(actionType, handler);
+                return;
+            }
+
+            throw new ActionHandlerRegistrationFailed("Handler for action type, " + actionType + ", already exists");
+        }
+
+        private static IActionHandler CreateHandler(string _action_type)
+        {
+            IActionHandler handler = null;
+            _action_type = _action_type.Trim();
+
+            switch (_action_type)
+            {
+                case CExeActionHandler.ACTION_TYPE:
+                    handler = new CExeActionHandler();
+                    break;
+
+                case CHlpActionHandler.ACTION_TYPE:
+                    handler = new CHlpActionHandler();
+                    break;
+
+                case CUrlActionHandler.ACTION_TYPE:
+                    handler = new CUrlActionHandler();
+                    break;
+
+                case CHlpSearchActionHandler.ACTION_TYPE:
+                    handler = new CHlpSearchActionHandler();
+                    break;
+
+                case WebSearchAction.ACTION_TYPE:
+                    handler = new WebSearchAction(WebSearchAction.ACTION_TYPE);
+                    break;
+            }
+            return handler;
+        }
+
+        public static object CreateParamArray(params string[] param)
+        {
+            return param;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace DorreVan.Common.Interfaces
+{
+    public interface IPillarPreference
+    {
+        void Save();
+    }
+}

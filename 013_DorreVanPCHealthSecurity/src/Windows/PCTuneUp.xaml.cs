@@ -1,0 +1,171 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using DorreVan.PCHealthSecurity.Lib;
+using DorreVan.Common.Content;
+using DorreVan.Common.SystemStatus;
+using DorreVan.Common.Diagnostics;
+using DorreVan.Common.Interfaces;
+
+namespace DorreVan.PCHealthSecurity.Windows
+{
+    /// <summary>
+    /// Interaction logic for PCTuneUp.xaml
+    /// </summary>
+    public partial class PCTuneUp : Page, IHibernate
+    {
+        #region Private Fields
+        HealthCheckSummary _healthCheckSummary;
+        #endregion Private Fields
+
+        #region Hibernate Configuration
+        /// <summary>
+        /// Current Hibernate-ness configuration.
+        /// </summary>
+        HibernateMode hmHibernate = HibernateMode.Normal;
+        #endregion Hibernate Configuration
+
+        #region ctor
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PCTuneUp"/> class.
+        /// </summary>
+        public PCTuneUp()
+        {
+            InitializeComponent();
+        }        
+        
+        /// <summary>
+        /// OnInitialized method
+        /// </summary>
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            _healthCheckSummary = PCHSFactory.Gadgets.PCHealthCheck;
+            ReadyBinding();
+        }
+
+        /// <summary>
+        /// ReadyBinding method
+        /// </summary>
+        private void ReadyBinding()
+        {
+            if (!_healthCheckSummary.ReadyToBind)
+            {
+                _healthCheckSummary.PropertyChanged -= new PropertyChangedEventHandler(OnReadyToBind);
+                _healthCheckSummary.PropertyChanged += new PropertyChangedEventHandler(OnReadyToBind);
+            }
+            else
+            {
+                Bind();
+            }
+        }
+
+        /// <summary>
+        /// Bind method
+        /// </summary>
+        private void Bind()
+        {
+            this.pcTuneUpGrid.DataContext = _healthCheckSummary;
+            if (_healthCheckSummary.GetAssociatedContent() != null)
+                this.CategoriesItemsControl.ItemsSource = _healthCheckSummary.GetAssociatedContent().Items;
+        }
+
+        /// <summary>
+        /// OnReadyToBind method
+        /// </summary>
+        private void OnReadyToBind(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName.Equals("ReadyToBind") && _healthCheckSummary.ReadyToBind)
+            {
+                _healthCheckSummary.PropertyChanged -= new PropertyChangedEventHandler(OnReadyToBind);
+                Bind();
+            }
+        }
+        #endregion ctor
+
+        #region IHibernate Implementation
+        /// <summary>
+        /// Gets or sets the hibernate.
+        /// </summary>
+        public HibernateMode Hibernation
+        {
+            get { return hmHibernate; }
+            set
+            {
+                if (hmHibernate != value)
+                {
+                    // Man up
+                    if (value == HibernateMode.Normal)
+                    {
+                        if ((hmHibernate & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                            UnHibernateUIElementMode();
+                        if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                            UnHibernateServicesMode();
+                        if ((hmHibernate & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                            UnHibernateBindingMode();
+                    }
+                    else
+                    {// Hibernate to a "higher degree"
+                        if ((value & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                            HibernateBindingMode();
+                        if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                            HibernateServicesMode();
+                        if ((value & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                            HibernateUIElementMode();
+                    }
+                    hmHibernate = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hibernates the binding mode.
+        /// </summary>
+        private void HibernateBindingMode()
+        {
+            _healthCheckSummary.PropertyChanged -= new PropertyChangedEventHandler(OnReadyToBind);
+            pcTuneUpGrid.DataContext = null;
+            CategoriesItemsControl.ItemsSource = null;
+        }
+
+
+        /// <summary>
+        /// Hibernates the services mode.
+        /// </summary>
+        private void HibernateServicesMode()
+        {
+        }
+
+        /// <summary>
+        /// Hibernates the UI element mode.
+        /// </summary>
+        private void HibernateUIElementMode()
+        {
+        }
+
+        /// <summary>
+        /// "Unhibernates" the UI element mode.
+        /// </summary>
+        private void UnHibernateUIElementMode()
+        {
+        }
+
+        /// <summary>
+        /// "Unhibernates" the services mode.
+        /// </summary>
+        private void UnHibernateServicesMode()
+        {
+        }
+
+        /// <summary>
+        /// "Unhibernates" the binding mode.
+        /// </summary>
+        private void UnHibernateBindingMode()
+        {
+            ReadyBinding();
+        }
+        #endregion IHibernate Implementation
+    }
+}
