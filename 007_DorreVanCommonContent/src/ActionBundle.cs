@@ -233,10 +233,12 @@ namespace DorreVan.Common.Content
             {
                 try
                 {
-                    // Reads every remaining node. The container names listed below are skipped,
-                    // actionParamType is captured, and any other element (title, actionType,
-                    // actionParam or an unknown name) goes to ParseContent.
-                    while (reader.Read())
+                    // Reads the nodes of this bundle, up to its end tag. The container names
+                    // listed below are skipped, actionParamType is captured, and any other element
+                    // (title, actionType, actionParam or an unknown name) goes to ParseContent.
+                    int bundleDepth = reader.Depth;
+                    bool emptyBundle = reader.IsEmptyElement;
+                    while (!emptyBundle && reader.Read() && !(reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.Depth == bundleDepth))
                     {
                         if (reader.NodeType == System.Xml.XmlNodeType.Element)
                         {
@@ -266,6 +268,8 @@ namespace DorreVan.Common.Content
                             }
                         }
                     }
+                    // Steps past the bundle's end tag so the caller's reader continues after it.
+                    reader.Read();
                     // Reached only when the loop ends normally; an exception skips the check.
                     SanityCheck();
                 }

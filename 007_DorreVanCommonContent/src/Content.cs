@@ -37,7 +37,21 @@ namespace DorreVan.Common.Content
         Critical,
         InsuficcientPermissions,
         NotAvailable,
-        NoState
+        NoState,
+        Unknown,
+        Hidden,
+        Good,
+        RED,
+        YELLOW,
+        Passed,
+        Error,
+        Concerned,
+        Happy,
+        Mad,
+        Recommended,
+        Absent,
+        Elevated,
+        Neutral
     }
 
     /// <summary>

@@ -172,10 +172,10 @@ namespace DorreVan.Common.SystemStatus
                         primaryBatteryStatus.ModifierState = ModifierState.Unknown;
                         break;
                     case BatteryHealth.REPLACE:
-                        primaryBatteryStatus.ModifierState = ModifierState.Warning;
+                        primaryBatteryStatus.ModifierState = ModifierState.Warn;
                         break;
                     default:
-                        primaryBatteryStatus.ModifierState = ModifierState.Warning;
+                        primaryBatteryStatus.ModifierState = ModifierState.Warn;
                         break;
                 }
             }

@@ -142,12 +142,12 @@ namespace DorreVan.Common.SystemStatus
 
                     switch (spaceAvailability)
                     {
-                        case SpaceStatus.OK: ModifierState = ModifierState.NA; break;
+                        case SpaceStatus.OK: ModifierState = ModifierState.NotAvailable; break;
                         case SpaceStatus.CRITICAL: ModifierState = ModifierState.RED; break;
                         case SpaceStatus.LOW: ModifierState = ModifierState.YELLOW; break;
-                        case SpaceStatus.READ_ONLY: ModifierState = ModifierState.NA; break;
+                        case SpaceStatus.READ_ONLY: ModifierState = ModifierState.NotAvailable; break;
                         case SpaceStatus.NA:
-                        default: ModifierState = ModifierState.NA; break;
+                        default: ModifierState = ModifierState.NotAvailable; break;
 
                     }
 

@@ -193,7 +193,7 @@ namespace DorreVan.Common.SystemStatus
                     case HPPrinter.PrinterErrorStatusEnum.LOWPAPER:
                     case HPPrinter.PrinterErrorStatusEnum.OTHER:
                     case HPPrinter.PrinterErrorStatusEnum.DOOROPEN:
-                        hpPrinter.ModifierState = ModifierState.Warning;
+                        hpPrinter.ModifierState = ModifierState.Warn;
                         break;
                     case HPPrinter.PrinterErrorStatusEnum.NOPAPER:
                     case HPPrinter.PrinterErrorStatusEnum.NOTONER:
@@ -208,7 +208,7 @@ namespace DorreVan.Common.SystemStatus
                         hpPrinter.ModifierState = ModifierState.Error;
                         break;
                     default:
-                        hpPrinter.ModifierState = ModifierState.Warning;
+                        hpPrinter.ModifierState = ModifierState.Warn;
                         break;
                 }
 

@@ -244,7 +244,7 @@ namespace DorreVan.Common.SystemStatus {
                 InternetSecurity.Status == AppStatus.DISABLED ||
                 InternetSecurity.Status == AppStatus.OFF ||
                 InternetSecurity.Status == AppStatus.NOT_INSTALLED) {
-                state = ModifierState.Warning;
+                state = ModifierState.Warn;
             }
             if (ModifierState != state) {
                 ModifierState = state;

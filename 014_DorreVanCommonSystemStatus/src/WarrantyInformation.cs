@@ -425,7 +425,7 @@ namespace DorreVan.Common.SystemStatus
                 else
                     Status = WarrantyStatus.WARRANTYNOTCHECKED;
             }
-            this.ModifierState = ModifierState.NA;
+            this.ModifierState = ModifierState.NotAvailable;
         }
 
         private bool MetCheckWarrantyStatus(nsRegistry.ClsRegistry objReg)

@@ -4,7 +4,6 @@
  */
 using System;
 using System.Diagnostics;
-using CommonUtility;
 
 using static System.Diagnostics.Trace;
 

@@ -14,10 +14,11 @@ namespace DorreVan.Common.ActionHandler
             if(handler == null)
             {
                 handler = CreateHandler(actionType);
-				if (handler != null)
+				if (handler == null)
 				{
-					objArrayHandlers.Add(actionType, handler);
+					throw new ActionHandlerNotRegistered("No handler for action type, " + actionType);
 				}
+				objArrayHandlers.Add(actionType, handler);
             }
             return handler;
         }

@@ -6,7 +6,8 @@ namespace DorreVan.Common.Interfaces
     {
         Fatal,
         Error,
-        Warn
+        Warn,
+        Information
     }
 
     public class HPApplicationException : Exception

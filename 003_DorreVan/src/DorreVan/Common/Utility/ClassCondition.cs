@@ -186,8 +186,10 @@ namespace DorreVan.Common.Utility
                     for (int countOfParameters = 0; countOfParameters < len; countOfParameters++)
                     {
                         object[] innerTextArray = (object[])m_ConditionParam[countOfParameters];
-                        XmlAttribute attrb = (XmlAttribute)innerTextArray[0];
-                        XmlText innerText = (XmlText)innerTextArray[1];
+                        // The parameter's nodes: its xsi:type attribute and its text (the reader may
+                        // add namespace declarations among them).
+                        XmlAttribute attrb = Array.Find(innerTextArray, node => node is XmlAttribute && ((XmlAttribute)node).LocalName == "type") as XmlAttribute;
+                        XmlText innerText = Array.Find(innerTextArray, node => node is XmlText) as XmlText;
                         if (attrb.Value.ToString().Equals("xs:string", StringComparison.OrdinalIgnoreCase))
                         {
                             parameters[countOfParameters] = innerText.Value.ToString();

@@ -165,14 +165,17 @@ namespace DorreVan.Common.Utility
 
         public void AddLogRecord(string p)
         {
+            Logging.Log.Debug(p);
         }
 
         public void AddLogRecord(Exception ex)
         {
+            Logging.Log.Error(ex.ToString());
         }
 
         public void AddLogRecord(Exception ex, string message)
         {
+            Logging.Log.Error(message + " " + ex);
         }
 
         /// <summary>

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using DorreVan.Common.ActionHandler;
+using DorreVan.Common.Content;
+using DorreVan.Common.Interfaces;
+using DorreVan.Common.Utility;
+using DorreVan.Common.VersionManager;
+using IXVEVO.DALRITO.DorreVan.Utility;
+using Microsoft.Win32;
+using nsRegistry;
+using Xunit;
+
+namespace DorreVan.Tests
+{
+    /// <summary>The common libraries: 002 actions, 003 conditions and registry, 015 launcher, 017 class actions.</summary>
+    public class FoundationTests : IDisposable
+    {
+        readonly string work = Path.Combine(Path.GetTempPath(), "dv-found-" + Guid.NewGuid().ToString("N"));
+        readonly string testKey = @"Software\DorreVanTests\" + Guid.NewGuid().ToString("N");
+
+        public FoundationTests() { Directory.CreateDirectory(work); }
+
+        public void Dispose()
+        {
+            Directory.Delete(work, true);
+            Registry.CurrentUser.DeleteSubKeyTree(testKey, false);
+        }
+
+        static void WaitFor(string file)
+        {
+            for (int i = 0; i < 100 && !File.Exists(file); i++) Thread.Sleep(50);
+            Assert.True(File.Exists(file), file);
+        }
+
+        [Fact]
+        public void ExeAction_RunsCommandLinesAndProgramArguments()
+        {
+            IActionHandler exe = ActionManager.GetActionHandler("exe");
+            string fromCommandLine = Path.Combine(work, "line");
+            exe.Execute("touch " + fromCommandLine);
+            WaitFor(fromCommandLine);
+
+            string fromArray = Path.Combine(work, "array");
+            exe.Execute(ActionManager.CreateParamArray("touch", fromArray));
+            WaitFor(fromArray);
+
+            UniversalLauncher.Instance.Launch(new List<string> { "sh", "-c \"exit 3\"" }, true, -1);
+            Assert.Equal(3, UniversalLauncher.ExitCode);
+        }
+
+        [Fact]
+        public void ExeAction_ReportsAMissingProgram()
+        {
+            HPApplicationException ex = Assert.Throws<HPApplicationException>(() =>
+                ActionManager.GetActionHandler("exe").Execute(new[] { Path.Combine(work, "no-such-program"), "/s" }));
+            Assert.Equal(Constants.LaunchFailedExitCode, UniversalLauncher.ExitCode);
+            Assert.Contains("no-such-program", UniversalLauncher.ExitInfo);
+            Assert.Throws<ArgumentNullException>(() => UniversalLauncher.Instance.Launch(null));
+            Assert.Equal(8002, UniversalLauncher.ExitCode);
+        }
+
+        [Fact]
+        public void ActionManager_ThrowsForAnUnknownActionType()
+        {
+            Assert.Throws<ActionHandlerNotRegistered>(() => ActionManager.GetActionHandler("no-such-action"));
+            ActionManager.RegisterActionHandler("test-url", new CUrlActionHandler());
+            Assert.Throws<ActionHandlerRegistrationFailed>(() => ActionManager.RegisterActionHandler("test-url", new CUrlActionHandler()));
+        }
+
+        const string Swc = "http://components.vendor.example/feeds/ww/ns/SWComponent.htm";
+
+        static string Condition(string name, string result, params string[] stringParams)
+        {
+            string xml = "<hpswc:Condition Name=\"" + name + "\" Result=\"" + result + "\"><hpswc:ConditionParam>";
+            foreach (string p in stringParams)
+                xml += "<hpswc:anyType xmlns:xs=\"" + Swc + "\" xsi:type=\"xs:string\">" + p + "</hpswc:anyType>";
+            return xml + "</hpswc:ConditionParam></hpswc:Condition>";
+        }
+
+        static bool Evaluate(string expression)
+        {
+            string xml = "<Feed xmlns:hpswc=\"" + Swc + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><hpswc:Conditions>"
+                + expression + "</hpswc:Conditions></Feed>";
+            return new ConditionsProcessor().Evaluate(xml, ConditionsProcessor.ConditionsTypeEnum.HPEC);
+        }
+
+        [Fact]
+        public void ConditionsProcessor_EvaluatesRegistryConditions()
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(testKey))
+                key.SetValue("Flavour", "mint");
+            string fullKey = @"HKEY_CURRENT_USER\" + testKey;
+
+            Assert.True(Evaluate(Condition("RegKeyExist", "True", fullKey)));
+            Assert.False(Evaluate(Condition("RegKeyExist", "True", fullKey + @"\missing")));
+            Assert.True(Evaluate("<hpswc:And>" + Condition("RegNameExist", "True", fullKey, "Flavour")
+                + Condition("RegDataExist", "True", fullKey, "Flavour", "mint") + "</hpswc:And>"));
+            Assert.False(Evaluate("<hpswc:And>" + Condition("RegNameExist", "True", fullKey, "Flavour")
+                + Condition("RegDataExist", "True", fullKey, "Flavour", "lemon") + "</hpswc:And>"));
+            Assert.True(Evaluate("<hpswc:Or Invert=\"yes\">" + Condition("RegNameExist", "True", fullKey, "Colour")
+                + Condition("RegKeyExist", "False", fullKey) + "</hpswc:Or>"));
+        }
+
+        [Fact]
+        public void ClsRegistry_CreatesSetsAndReadsKeysByFullPath()
+        {
+            IRegistry registry = new ClsRegistry();
+            string parent = @"HKEY_CURRENT_USER\" + testKey;
+            Registry.CurrentUser.CreateSubKey(testKey).Close();
+
+            RegistryKey created = registry.MetCreateSubKey(parent, "Warranty");
+            Assert.True(registry.MetSetValue("EndDate", "2027-01-31", created));
+            Assert.True(registry.MetCloseKey(created));
+
+            Assert.True(registry.MetKeyExists(parent + @"\Warranty"));
+            Assert.False(registry.MetKeyExists(parent + @"\Nothing"));
+            RegistryKey opened = registry.MetOpenKey(parent + @"\Warranty");
+            Assert.Equal("2027-01-31", registry.MetGetValue("EndDate", opened));
+            System.Data.DataTable values = registry.MetGetKeyNameValues(opened);
+            Assert.Equal("EndDate", values.Rows[0]["RegKey"]);
+            Assert.Equal("2027-01-31", values.Rows[0]["RegValue"]);
+            Assert.False(registry.MetCloseKey(null));
+        }
+
+        [Fact]
+        public void Crc32_OfAFile()
+        {
+            string file = Path.Combine(work, "check");
+            File.WriteAllText(file, "123456789");
+            Assert.Equal(0xCBF43926L, new CRC32().getCRC32(file));
+        }
+
+        public static string Echo(string text) { return "echo:" + text; }
+
+        [Fact]
+        public void ClassAction_RunsAStaticMethodWithExpandedParameters()
+        {
+            Environment.SetEnvironmentVariable("DV_TEST_FLAVOUR", "mint");
+            ClassAction action = new ClassAction
+            {
+                AssemblyFileName = typeof(FoundationTests).Assembly.Location,
+                ClassName = typeof(FoundationTests).FullName,
+                MethodName = "Echo",
+                IsStaticMethod = true,
+                ActionParam = new object[] { "%DV_TEST_FLAVOUR% tea" }
+            };
+            Assert.Equal("echo:mint tea", action.Execute());
+        }
+   
+        static string Bundle(string title, string type, string param)
+        {
+            return "<ActionBundle><title>" + title + "</title><actionType>" + type + "</actionType>"
+                + "<actionParamType>System.String</actionParamType><actionParam><string>" + param + "</string></actionParam></ActionBundle>";
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ActionBundle_ReadsEachBundleOfAListWithEitherReader(bool strict)
+        {
+            object settings = typeof(ActionBundle).Assembly.GetType("DorreVan.Common.Content.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings.GetType().GetProperty("SupressExceptions").SetValue(settings, strict);
+            try
+            {
+                string xml = "<ArrayOfActionBundle>" + Bundle("Open the guide", "url", "http://guide.example/")
+                    + Bundle("Run the tool", "exe", "tool.exe") + "</ArrayOfActionBundle>";
+                var bundles = (List<ActionBundle>)new System.Xml.Serialization.XmlSerializer(typeof(List<ActionBundle>)).Deserialize(new StringReader(xml));
+
+                Assert.Equal(2, bundles.Count);
+                Assert.Equal("Open the guide", bundles[0].Title);
+                Assert.Equal("url", bundles[0].Action.ActionType);
+                Assert.Equal(new[] { "http://guide.example/" }, (string[])bundles[0].Param);
+                Assert.Equal("Run the tool", bundles[1].Title);
+                Assert.Equal("exe", bundles[1].Action.ActionType);
+            }
+            finally
+            {
+                settings.GetType().GetProperty("SupressExceptions").SetValue(settings, true);
+            }
+        }
+    }
+}
