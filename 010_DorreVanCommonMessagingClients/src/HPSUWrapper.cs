@@ -226,7 +226,7 @@ namespace DorreVan.Common.Messaging.Clients
                 bool found=false;
                 for (int j=0; j<packageIDs.Count;j++)
                 {
-                    Content co = (Content) col[i];
+                    RulesEngineLib.Content co = (RulesEngineLib.Content) col[i];
                     if(co.PackageID.Equals(packageIDs[j]))
                     {
                         found=true;
@@ -234,7 +234,7 @@ namespace DorreVan.Common.Messaging.Clients
                 }
                 if(found!=true)
                 {
-                    Content con = (Content)col[i];
+                    RulesEngineLib.Content con = (RulesEngineLib.Content)col[i];
                     delClsIDs +=con.PackageID;
                     delCnt++;
                 }
@@ -387,7 +387,7 @@ namespace DorreVan.Common.Messaging.Clients
 
             for (int i = 1; i <= Collection.Count; i++)
             {
-                Content con=(Content)Collection[i];
+                RulesEngineLib.Content con=(RulesEngineLib.Content)Collection[i];
                 Message m = new Message();
                 m.ActionParameterList = con.PackageID;
                 m.ActionType = ActionType;

@@ -921,7 +921,7 @@ namespace DorreVan.Common.Messaging.Server
                 // select statement.
                 for (int i = 0; i < FilterProps.Count; i++)
                 {
-                    myCommand.Parameters.AddWithValue(FilterProps[i].ToString(), MsgFilter.GetFilterMsgProperty(FilterProps[i].ToString()).ToString());
+                    myCommand.Parameters.AddWithValue(FilterProps[i].ToString(), MsgFilter.GetFilterMsgProperty(FilterProps[i].ToString()));
                 }
 
                 int recordsAffected = myCommand.ExecuteNonQuery();

@@ -1,0 +1,43 @@
+-- The message store's schema (Jet SQL), one table per store (MessageUtil.GetMessageStoreTableName),
+-- one column per Message property (Message.getPropertyNames). The installer runs it against a new,
+-- empty Messages.mdb and lays that file beside DorreVan.exe; the server copies it to dbPath.
+CREATE TABLE ToDoMessages (
+    Id TEXT(255) PRIMARY KEY,
+    AppID TEXT(255),
+    AppMsgID TEXT(255),
+    Title TEXT(255),
+    Description MEMO,
+    DescriptionDisplayType INTEGER,
+    ActionType TEXT(255),
+    ActionParameterList MEMO,
+    Severity INTEGER,
+    State INTEGER,
+    BatchUpdateble INTEGER,
+    Alert YESNO,
+    ReceivedOn DATETIME,
+    ExpiresOn DATETIME,
+    ElevateSvrOn TEXT(30),
+    NextAlertTime DATETIME,
+    RemaingAlerts INTEGER,
+    AlertFrequency INTEGER
+);
+CREATE TABLE DeletedMessages (
+    Id TEXT(255) PRIMARY KEY,
+    AppID TEXT(255),
+    AppMsgID TEXT(255),
+    Title TEXT(255),
+    Description MEMO,
+    DescriptionDisplayType INTEGER,
+    ActionType TEXT(255),
+    ActionParameterList MEMO,
+    Severity INTEGER,
+    State INTEGER,
+    BatchUpdateble INTEGER,
+    Alert YESNO,
+    ReceivedOn DATETIME,
+    ExpiresOn DATETIME,
+    ElevateSvrOn TEXT(30),
+    NextAlertTime DATETIME,
+    RemaingAlerts INTEGER,
+    AlertFrequency INTEGER
+);
