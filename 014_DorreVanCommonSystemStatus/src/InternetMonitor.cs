@@ -103,7 +103,7 @@ namespace DorreVan.Common.SystemStatus
         {
             if (mode == MonitoringMode.Off)
             { return; }
-            if (m_conn == null || (m_conn.PerformanceMetrics == null && m_conn.Connected))
+            if (m_conn == null || (m_conn.PerformanceMetrics == null || !m_conn.Connected))
             {
                 return;
             }

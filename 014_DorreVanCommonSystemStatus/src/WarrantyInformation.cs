@@ -13,6 +13,7 @@ using System.Management;
 using DorreVan.Common.Utility;
 using DorreVan.Common.ActionHandler;
 using DorreVan.Common.Content;
+using DorreVan.Common.SystemStatus.Properties;
 
 namespace DorreVan.Common.SystemStatus
 {
@@ -832,7 +833,7 @@ namespace DorreVan.Common.SystemStatus
             ConnectionInfo objPI = null;
             if (sortFrom.Days >= intsettlingtime)
             {
-                objPI = new ConnectionInfo(DorreVan.Common.Utility.InternetMonitor.GetPrimaryInterface());
+                objPI = new ConnectionInfo(InternetMonitor.GetPrimaryInterface());
                 if (objPI.Connected == true)
                 {
                     BlnPII = true;

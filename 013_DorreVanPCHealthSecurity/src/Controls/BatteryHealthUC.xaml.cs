@@ -408,7 +408,7 @@ namespace DorreVan.PCHealthSecurity.Controls
 
             ContentCategoryItemsAPIProperty = null;
 
-            _batteryMonitor.SetMode(MonitoringMode.Cached);
+            _batteryMonitor.SetMode(MonitoringMode.Off);
         }
 
         private void HibernateServicesMode()
@@ -431,7 +431,7 @@ namespace DorreVan.PCHealthSecurity.Controls
         {
             ReadyBinding();
 
-            _batteryMonitor.SetMode(MonitoringMode.Active);
+            _batteryMonitor.SetMode(MonitoringMode.Interactive);
   
         }
         #endregion

@@ -21,10 +21,10 @@ namespace DorreVan.PCHealthSecurity.Lib
                 object ConnectionType;
                 switch ((NetworkState)values[0])
                 {                    
-                    case (NetworkState.NotConfigured):
+                    case (NetworkState.NO_CONFIG):
                         return converter.ContentConverter.Convert("", targetType, "InternetConnection.NotConfigured", culture);
 
-                    case (NetworkState.Disconnected):
+                    case (NetworkState.NOT_CONNECTED):
                         return converter.ContentConverter.Convert("", targetType, "InternetConnection.NotConnected", culture);
 
                     default: // NetworkState.Connected
@@ -65,13 +65,13 @@ namespace DorreVan.PCHealthSecurity.Lib
 
             switch (cdt)
             {
-                case (ConnectionInfo.ConnectionType.Lan):
+                case (ConnectionInfo.ConnectionType.BROADBAND):
                     return "pack://siteoforigin:,,,/Pillars/PCHealthSecurity/Resources/internet_ethernet.png";
 
-                case (ConnectionInfo.ConnectionType.Dialup):
+                case (ConnectionInfo.ConnectionType.NARROWBAND):
                     return "pack://siteoforigin:,,,/Pillars/PCHealthSecurity/Resources/internet_dial_up.png";
 
-                case (ConnectionInfo.ConnectionType.Wireless):
+                case (ConnectionInfo.ConnectionType.WIRELESS):
                     return "pack://siteoforigin:,,,/Pillars/PCHealthSecurity/Resources/internet_wireless.png";
 
                 // ConnectionType.None 
@@ -275,7 +275,7 @@ namespace DorreVan.PCHealthSecurity.Lib
             {
                 BatteryHealth bh = (BatteryHealth)value;
 
-                if ((bh == BatteryHealth.Critical) || (bh == BatteryHealth.Low))
+                if (bh == BatteryHealth.REPLACE)
                 {
                     GradientStopCollection LGBColorCollection1 = new GradientStopCollection();
 
@@ -285,7 +285,7 @@ namespace DorreVan.PCHealthSecurity.Lib
                     fillBottomFillMainColor.GradientStops = LGBColorCollection1;
                     
                 }
-                else if (bh == BatteryHealth.ACOnly)
+                else if (bh == BatteryHealth.FAIR)
                 {
                     GradientStopCollection LGBColorCollection2 = new GradientStopCollection();
                     LGBColorCollection2.Add(new GradientStop(Color.FromScRgb(1, 0.564f, 0.423f, 0), 0.7));
@@ -293,7 +293,7 @@ namespace DorreVan.PCHealthSecurity.Lib
 
                     fillBottomFillMainColor.GradientStops = LGBColorCollection2;
                 }              
-                else if (bh == BatteryHealth.Strong)
+                else if (bh == BatteryHealth.OK)
                 {
                     GradientStopCollection LGBColorCollection3 = new GradientStopCollection();
                     LGBColorCollection3.Add(new GradientStop(Color.FromRgb(39, 183, 0), 0.7));
@@ -325,7 +325,7 @@ namespace DorreVan.PCHealthSecurity.Lib
             {
                 BatteryHealth bh = (BatteryHealth)value;
 
-                if ((bh == BatteryHealth.Critical) || (bh == BatteryHealth.Low))
+                if (bh == BatteryHealth.REPLACE)
                 {
                     GradientStopCollection LGBColorCollection1 = new GradientStopCollection();
 
@@ -335,7 +335,7 @@ namespace DorreVan.PCHealthSecurity.Lib
                     fillBottomFillMainColor.GradientStops = LGBColorCollection1;
 
                 }
-                else if (bh == BatteryHealth.ACOnly)
+                else if (bh == BatteryHealth.FAIR)
                 {
                     GradientStopCollection LGBColorCollection2 = new GradientStopCollection();
                     LGBColorCollection2.Add(new GradientStop(Color.FromScRgb(1, 0.386f, 0.2895f, 0), 0.7));
@@ -343,7 +343,7 @@ namespace DorreVan.PCHealthSecurity.Lib
 
                     fillBottomFillMainColor.GradientStops = LGBColorCollection2;
                 }
-                else if (bh == BatteryHealth.Strong)
+                else if (bh == BatteryHealth.OK)
                 {
                     GradientStopCollection LGBColorCollection3 = new GradientStopCollection();
                     LGBColorCollection3.Add(new GradientStop(Color.FromRgb(39, 130, 0), 0.7));
@@ -432,7 +432,7 @@ namespace DorreVan.PCHealthSecurity.Lib
             if (value != null)
             {
                 SpaceStatus ss = (SpaceStatus)value;
-                if (ss == SpaceStatus.Failed)
+                if (ss == SpaceStatus.CRITICAL)
                 {
                     GradientStopCollection LGBColorCollection1 = new GradientStopCollection();
 
@@ -441,7 +441,7 @@ namespace DorreVan.PCHealthSecurity.Lib
 
                     fillBottomFillMainColor.GradientStops = LGBColorCollection1;
                 }
-                else if (ss == SpaceStatus.NotConfigured)
+                else if (ss == SpaceStatus.LOW)
                 {
                     GradientStopCollection LGBColorCollection2 = new GradientStopCollection();
 
@@ -450,7 +450,7 @@ namespace DorreVan.PCHealthSecurity.Lib
 
                     fillBottomFillMainColor.GradientStops = LGBColorCollection2;
                 }
-                else if (ss == SpaceStatus.Monitoring)
+                else if (ss == SpaceStatus.OK)
                 {
                     GradientStopCollection LGBColorCollection3 = new GradientStopCollection();
                     LGBColorCollection3.Add(new GradientStop(Color.FromRgb(65, 193, 0), 0.7));

@@ -271,15 +271,15 @@ namespace DorreVan.PCHealthSecurity.Windows
 
             this.warrantyButton.DataContext = null;
             this._warrantyBound = false;
-            this._warranty.SetMode(MonitoringMode.NoMonitoring);
+            this._warranty.SetMode(MonitoringMode.Off);
 
             this.securityButton.DataContext = null;
             this._securityBound = false;
-            this._securityManager.SetMode(MonitoringMode.NoMonitoring);
+            this._securityManager.SetMode(MonitoringMode.Off);
 
             this.pcTuneUpButton.DataContext = null;
             this._healthBound = false;
-            this._healthCheckSummary.SetMode(MonitoringMode.NoMonitoring);
+            this._healthCheckSummary.SetMode(MonitoringMode.Off);
 
             //StorageSize Changed
             ObservableCollection<DiskInformation> dinfo = _systemStorage.MonitorTopDevices(_driveDisplayCount);
@@ -305,11 +305,11 @@ namespace DorreVan.PCHealthSecurity.Windows
 
             UnBindStorageSizeChanged();
             this._storageBound = false;
-            this._systemStorage.SetMode(MonitoringMode.NoMonitoring);
+            this._systemStorage.SetMode(MonitoringMode.Off);
 
             this.printerStatusButton.DataContext = null;
             this._printersBound = false;
-            this._printers.SetMode(MonitoringMode.NoMonitoring);
+            this._printers.SetMode(MonitoringMode.Off);
 
             this.pcUpdatesButton.DataContext = null;
             this._updatesBound = false;
@@ -339,22 +339,22 @@ namespace DorreVan.PCHealthSecurity.Windows
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (DispatcherOperationCallback)delegate(object arg)
             {
                 BindBackup();
-                _backupManager.SetMode(MonitoringMode.AutoMonitoring);
+                _backupManager.SetMode(MonitoringMode.Interactive);
 
                 BindWarranty();
-                _warranty.SetMode(MonitoringMode.AutoMonitoring);
+                _warranty.SetMode(MonitoringMode.Interactive);
 
                 BindSecurity();
-                _securityManager.SetMode(MonitoringMode.AutoMonitoring);
+                _securityManager.SetMode(MonitoringMode.Interactive);
 
                 BindPCHealth();
-                _healthCheckSummary.SetMode(MonitoringMode.AutoMonitoring);
+                _healthCheckSummary.SetMode(MonitoringMode.Interactive);
 
                 BindSystemStorage(null);
-                _systemStorage.SetMode(MonitoringMode.AutoMonitoring);
+                _systemStorage.SetMode(MonitoringMode.Interactive);
 
                 BindPrinters();
-                _printers.SetMode(MonitoringMode.AutoMonitoring);
+                _printers.SetMode(MonitoringMode.Interactive);
 
                 BindPCUpdates();
 

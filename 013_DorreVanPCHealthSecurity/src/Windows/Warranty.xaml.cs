@@ -24,7 +24,7 @@ namespace DorreVan.PCHealthSecurity.Windows
         const string strHPSP = "HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\System Properties";
         const string strCU = "HKEY_CURRENT_USER\\SOFTWARE";
         const string strHPCU = "HKEY_CURRENT_USER\\SOFTWARE\\MellaDor";
-        const string strHPCUADVISOR = "HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\IXVEVO Advisor";
+        const string strHPCUADVISOR = "HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\DorreVan";
 
         #endregion Registry paths
         private MessageBoxPanel objMBPanel = new MessageBoxPanel();
@@ -57,19 +57,19 @@ namespace DorreVan.PCHealthSecurity.Windows
             _warranty.Reinitialize();
             switch (_warranty.Status)
             {
-                case WarrantyInformation.WarrantyStatus.NoPrefetchAndNoManualCheck:
+                case WarrantyInformation.WarrantyStatus.NEW:
                     stkBaseWarranty.Visibility = Visibility.Hidden;
                     ManualWarrantyCheck.Visibility = Visibility.Hidden;
                     stkESP.Visibility = Visibility.Hidden;
                     L2ProductInfoVisibility();
                     break;
-                case WarrantyInformation.WarrantyStatus.NoPrefetchAndManulCheck:
+                case WarrantyInformation.WarrantyStatus.WARRANTYNOTCHECKED:
                     stkBaseWarranty.Visibility = Visibility.Hidden;
                     ManualWarrantyCheck.Visibility = Visibility.Visible;
                     stkESP.Visibility = Visibility.Hidden;
                     L2ProductInfoVisibility();
                     break;
-                case WarrantyInformation.WarrantyStatus.HasPreFetchedData:
+                case WarrantyInformation.WarrantyStatus.THREEMONTHS:
                     if (_warranty.DisplayEndDate.Equals(string.Empty))
                     {
                         stkBaseWarranty.Visibility = Visibility.Hidden;
@@ -308,20 +308,20 @@ namespace DorreVan.PCHealthSecurity.Windows
         }
         private void ManualButton_EndDateVisibility()
         {
-            if (_warranty.Status == WarrantyInformation.WarrantyStatus.NoPrefetchAndNoManualCheck)
+            if (_warranty.Status == WarrantyInformation.WarrantyStatus.NEW)
             {
                 stkBaseWarranty.Visibility = Visibility.Hidden;
                 ManualWarrantyCheck.Visibility = Visibility.Hidden; //Hide the manual check
                 stkESP.Visibility = Visibility.Hidden;
 
             }
-            else if (_warranty.Status == WarrantyInformation.WarrantyStatus.NoPrefetchAndManulCheck) 
+            else if (_warranty.Status == WarrantyInformation.WarrantyStatus.WARRANTYNOTCHECKED) 
             {
                 stkBaseWarranty.Visibility = Visibility.Hidden;                //Hide the Base text
                 ManualWarrantyCheck.Visibility = Visibility.Visible;  //Show the manual check
                 stkESP.Visibility = Visibility.Hidden;
             }
-            else if (_warranty.Status == WarrantyInformation.WarrantyStatus.HasPreFetchedData)
+            else if (_warranty.Status == WarrantyInformation.WarrantyStatus.THREEMONTHS)
             {
                 stkBaseWarranty.Visibility = Visibility.Visible;
                 ManualWarrantyCheck.Visibility = Visibility.Visible;
@@ -473,7 +473,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                     if (objHPRegKey == null)
                     {
                         objHPRegKey = objReg.MetCreateSubKey(strCU, "MellaDor");
-                        objHPRegKey = objReg.MetCreateSubKey(strHPCU, "IXVEVO Advisor");
+                        objHPRegKey = objReg.MetCreateSubKey(strHPCU, "DorreVan");
                     }
                     blnValue = objReg.MetSetValue("BaseWarrantyEndDate", strBaseWarrantyEndDate, objHPRegKey);
                     if (blnValue)

@@ -40,7 +40,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Velvito-Calmelix\\IXVEVO Advisor")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan")]
         public string PIIparentpath {
             get {
                 return ((string)(this["PIIparentpath"]));
@@ -64,7 +64,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Velvito-Calmelix\\IXVEVO Advisor\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath {
             get {
                 return ((string)(this["PIIfullpath"]));
@@ -76,7 +76,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Velvito-Calmelix\\IXVEVO Advisor\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath2 {
             get {
                 return ((string)(this["PIIfullpath2"]));
@@ -87,7 +87,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\Velvito-Calmelix\\IXVEVO Advisor")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan")]
         [global::System.Configuration.UserScopedSettingAttribute()]
         public string PIIparentpath2 {
             get {

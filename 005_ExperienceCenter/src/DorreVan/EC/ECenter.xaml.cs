@@ -248,7 +248,7 @@ namespace DorreVan.EC
 											// was needed, the subscription stays.
 											_connInfo.PropertyChanged -= _connInfo_PropertyChanged;
 											_connInfo = null;
-											_inetMon.SetMode(MonitoringMode.Raw);
+											_inetMon.SetMode(MonitoringMode.Off);
 											_inetMon = null;
 										}
 									}
@@ -432,7 +432,7 @@ namespace DorreVan.EC
 		{
 			if (_inetMon != null)
 			{
-				_inetMon.SetMode(MonitoringMode.Raw);
+				_inetMon.SetMode(MonitoringMode.Off);
 			}
 		}
 
@@ -466,7 +466,7 @@ namespace DorreVan.EC
 		{
 			if (_inetMon != null)
 			{
-				_inetMon.SetMode(MonitoringMode.BindSourceUpdatedMonitor);
+				_inetMon.SetMode(MonitoringMode.Interactive);
 			}
 		}
 #endregion
