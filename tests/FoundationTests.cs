@@ -180,5 +180,26 @@ namespace DorreVan.Tests
                 settings.GetType().GetProperty("SupressExceptions").SetValue(settings, true);
             }
         }
+   
+        static string RepoFolder(string relative)
+        {
+            for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+                if (Directory.Exists(Path.Combine(dir.FullName, relative))) return Path.Combine(dir.FullName, relative) + Path.DirectorySeparatorChar;
+            throw new DirectoryNotFoundException(relative);
+        }
+
+        [Fact]
+        public void PillarContent_AnswersDottedKeysFromThePillarsFile()
+        {
+            IPillarContent alerts = new PillarContent(RepoFolder("012_DorreVanPCAlertsWindows/Pillars/PCAlerts"));
+            Assert.Equal("Alerts", alerts.GetNodeValue("Pillar.Title"));
+            Assert.Equal("You have no alerts.", alerts.GetNodeValue("Messages.NoAlerts"));
+            Assert.Equal("You have no offers.", alerts.GetNodeValue("Messages.NoAlerts.Offers"));
+            Assert.Equal(string.Empty, alerts.GetNodeValue("Messages.NoSuchKey"));
+            Assert.True(File.Exists(alerts.PillarRoot + alerts.GetNodeValue("Pillar.Icon.Image.Source")));
+
+            Utilities.SetPillarContentObject(alerts);
+            Assert.Equal("Delete the alert \"{0}\"?", PillarContent.Current.GetNodeValue("Delete.Confirmation.Message"));
+        }
     }
 }

@@ -375,7 +375,7 @@ namespace DorreVan.PCAlerts.Windows
             MessageList batchList = _alertsManager.GetBatchUpdatebleMessages();
             if ((batchList != null) && (batchList.Count > 0))
             {
-                DorreVan.PCAlerts.Lib.Converters converter = new DorreVan.PCAlerts.Lib.Converters();
+                Converters converter = new Converters();
                 _mainFrame.AdvisorMessageBox.AdvisorMessageBoxCallback = OnBatchUpdateConfimMessageBoxClosed;
                 _mainFrame.AdvisorMessageBox.AdvisorMessageBoxButton = AdvisorMessageBoxButton.None;
                 _mainFrame.AdvisorMessageBox.AdvisorMessageBoxImage = AdvisorMessageBoxImage.None;
@@ -405,7 +405,7 @@ namespace DorreVan.PCAlerts.Windows
                 _currentMessage = GetMessageFromElement(element);
                 if (_currentMessage != null)
                 {
-                    DorreVan.PCAlerts.Lib.Converters converter = new DorreVan.PCAlerts.Lib.Converters();
+                    Converters converter = new Converters();
                     _mainFrame.AdvisorMessageBox.AdvisorMessageBoxCallback = OnDeleteMessageBoxClosed;
                     _mainFrame.AdvisorMessageBox.AdvisorMessageBoxButton = AdvisorMessageBoxButton.None;
                     _mainFrame.AdvisorMessageBox.AdvisorMessageBoxImage = AdvisorMessageBoxImage.None;
@@ -559,7 +559,7 @@ namespace DorreVan.PCAlerts.Windows
 
         #region IHibernate Members
 
-        private HibernateMode hmHibernate = HibernateMode.Normal;
+        private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 
         public HibernateMode Hibernation
         {
@@ -568,24 +568,24 @@ namespace DorreVan.PCAlerts.Windows
             {
                 if (hmHibernate != value)
                 {
-                    if (value == HibernateMode.Normal)
+                    if (value == HibernateMode.NullHibernateMode)
                     {
-                        if ((hmHibernate & HibernateMode.HibernateUIElements) == HibernateMode.HibernateUIElements)
+                        if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             UnHibernateUIElementMode();
 
-                        if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             UnHibernateServicesMode();
 
-                        if ((hmHibernate & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             UnHibernateBindingMode();
                     }
                     else
                     {
-                        if ((value & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             HibernateBindingMode();
-                        if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             HibernateServicesMode();
-                        if ((value & HibernateMode.HibernateUIElements) == HibernateMode.HibernateUIElements)
+                        if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             HibernateUIElementMode();
                     }
                     hmHibernate = value;

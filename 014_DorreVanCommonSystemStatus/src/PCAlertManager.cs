@@ -221,7 +221,17 @@ namespace DorreVan.Common.SystemStatus
                 {
                     String type = (String) e.Current;
                     IActionHandler handler = ActionManager.GetActionHandler(type);
-                    ((System.Windows.Input.ICommand)handler).Execute((List<String>) msgOrder[type]);
+                    if (type == "HPSUCMD")
+                    {
+                        // the software update handler runs the chosen updates as one batch
+                        ((System.Windows.Input.ICommand)handler).Execute((List<String>) msgOrder[type]);
+                        continue;
+                    }
+                    // the other handlers take one message's parameters at a time, as ActOn gives them
+                    foreach (string ps in (List<String>) msgOrder[type])
+                    {
+                        ((System.Windows.Input.ICommand)handler).Execute(ActionManager.CreateParamArray(ps.Split(new char[] { '\"' }, StringSplitOptions.RemoveEmptyEntries)));
+                    }
                 }
             }
             catch (ActionHandlerNotRegistered e)

@@ -23,7 +23,10 @@ namespace DorreVan
         /// <summary>The pillars, in the order of their dock buttons; the first is shown at start.</summary>
         private static IEnumerable<IPillar> CreatePillars()
         {
-            return new IPillar[0];
+            return new IPillar[]
+            {
+                new DorreVan.PCAlerts.Windows.PCAlerts()
+            };
         }
     }
 }

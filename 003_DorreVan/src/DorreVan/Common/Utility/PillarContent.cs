@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Xml;
@@ -95,7 +96,21 @@ namespace DorreVan.Common.Utility
             {
                 node = node == null ? null : node[name];
             }
-            return node == null ? string.Empty : node.InnerText;
+            if (node == null)
+            {
+                return string.Empty;
+            }
+            // A key can name an element that holds both its own text and the elements of longer
+            // keys ("Messages.NoAlerts" and "Messages.NoAlerts.Critical"): its value is its own text.
+            StringBuilder text = new StringBuilder();
+            foreach (XmlNode child in node.ChildNodes)
+            {
+                if (child is XmlCharacterData && !(child is XmlComment))
+                {
+                    text.Append(child.Value);
+                }
+            }
+            return node.SelectSingleNode("*") == null ? text.ToString() : text.ToString().Trim();
         }
 
         public string ContentFormatter(string key)
