@@ -81,5 +81,22 @@ namespace DorreVan.Tests
             Assert.Equal(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName.ToLower(), info.getLanguage());
             Assert.Equal(RegionInfo.CurrentRegion.TwoLetterISORegionName, info.getCountry());
         }
+   
+        [Fact]
+        public void DriveTypeFilter_PutsEachDriveInTheListOfItsType()
+        {
+            var filter = new DorreVan.PCHealthSecurity.Windows.DriveTypeFilter();
+            var lists = new System.Collections.Generic.Dictionary<DriveType, Predicate<object>>
+            {
+                { DriveType.Fixed, filter.IsTypeFixed }, { DriveType.Removable, filter.IsTypeRemovable },
+                { DriveType.CDRom, filter.IsTypeCDRom }, { DriveType.Network, filter.IsTypeNetwork },
+                { DriveType.Ram, filter.IsTypeRam }, { DriveType.Unknown, filter.IsTypeUnknown },
+                { DriveType.NoRootDirectory, filter.IsTypeNoRootDirectory }
+            };
+            foreach (DiskInformation drive in new StorageMonitor().MonitorStorage())
+            {
+                Assert.Equal(new[] { drive.Type }, lists.Where(list => list.Value(drive)).Select(list => list.Key).ToArray());
+            }
+        }
     }
 }

@@ -25,6 +25,7 @@ namespace DorreVan
         {
             return new IPillar[]
             {
+                new DorreVan.PCHealthSecurity.Windows.PCHealthSecurity(),
                 new DorreVan.PCAlerts.Windows.PCAlerts()
             };
         }

@@ -85,6 +85,10 @@ namespace DorreVan
                 }
                 activePillar = pillar;
                 pillar.Hibernation = HibernateMode.NullHibernateMode;
+            }
+            if (pillarFrame.Content != pillar)
+            {
+                // the pillar's own page, also when one of its pages is shown
                 pillarFrame.Navigate(pillar);
             }
             pillar.ActivateByParam(param);

@@ -309,7 +309,7 @@ namespace DorreVan.PCHealthSecurity.Controls
         private void OnReadyToBind(object sender, PropertyChangedEventArgs e)
         {
 
-            if (e.PropertyName.Equals("ReadyToBind") && _batteryStatus.ReadyToBind && _batteryStatus.ModifierState != ModifierState.Unknown)
+            if (e.PropertyName.Equals("ReadyToBind") && _batteryStatus.ReadyToBind)
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (DispatcherOperationCallback)delegate(object arg)
                 {
@@ -361,7 +361,7 @@ namespace DorreVan.PCHealthSecurity.Controls
 
         #region IHibernate Members
 
-        HibernateMode hmHibernate = HibernateMode.Active;
+        HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
         public HibernateMode Hibernation
         {
             get
@@ -372,26 +372,26 @@ namespace DorreVan.PCHealthSecurity.Controls
             {
                 if (hmHibernate == value) return;
 
-                if (value == HibernateMode.Active)
+                if (value == HibernateMode.NullHibernateMode)
                 {
-                    if ((hmHibernate & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                    if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                         this.UnHibernateUIElementMode();
 
-                    if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                    if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                         this.UnHibernateServicesMode();
 
-                    if ((hmHibernate & HibernateMode.HibernateBinding) == HibernateMode.HibernateBinding)
+                    if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                         this.UnHibernateBindingMode();
                 }
                 else
                 {
-                    if ((value & HibernateMode.HibernateBinding) == HibernateMode.HibernateBinding)
+                    if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                         this.HibernateBindingMode();
 
-                    if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                    if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                         this.HibernateServicesMode();
 
-                    if ((value & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                    if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                         this.HibernateUIElementMode();
                 }
 

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 
 using DorreVan.Common.SystemStatus;
+using DorreVan.Common.Utility;
 
 namespace DorreVan.PCHealthSecurity.Lib
 {

@@ -87,7 +87,7 @@ namespace DorreVan.PCHealthSecurity.Windows
 
         #region IHibernate
 
-        private HibernateMode hmHibernate = HibernateMode.UnHibernate;
+        private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
         public HibernateMode Hibernation
         {
             get { return hmHibernate; }
@@ -98,36 +98,36 @@ namespace DorreVan.PCHealthSecurity.Windows
                     return;
 
                 // Process changes
-                if (value == HibernateMode.UnHibernate)
+                if (value == HibernateMode.NullHibernateMode)
                 {
-                    if ((hmHibernate & HibernateMode.HibernateUIElements) == HibernateMode.HibernateUIElements)
+                    if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         UnHibernateUIElementMode();
                     }
 
-                    if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                    if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         UnHibernateServicesMode();
                     }
 
-                    if ((hmHibernate & HibernateMode.HibernateBinding) == HibernateMode.HibernateBinding)
+                    if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         UnHibernateBindingMode();
                     }  
                 }
                 else
                 {
-                    if ((value & HibernateMode.HibernateBinding) == HibernateMode.HibernateBinding)
+                    if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         HibernateBindingMode();
                     }
  
-                    if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                    if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         HibernateServicesMode();
                     }
 
-                    if ((value & HibernateMode.HibernateUIElements) == HibernateMode.HibernateUIElements)
+                    if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         HibernateUIElementMode();
                     }

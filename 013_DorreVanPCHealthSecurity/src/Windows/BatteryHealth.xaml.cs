@@ -21,7 +21,7 @@ namespace DorreVan.PCHealthSecurity.Windows
 
         #region IHibernate
 
-        private HibernateMode hmHibernate = HibernateMode.UnHibernate;
+        private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
         public HibernateMode Hibernation
         {
             get { return hmHibernate; }

@@ -70,7 +70,7 @@ namespace DorreVan.PCHealthSecurity.Windows
         private DispatcherTimer objTimerInstantiate = null;
 
         // Hibernation State Field
-        private HibernateMode hmHibernate = HibernateMode.Full;  //Emulate State behavior
+        private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;  //Emulate State behavior
 
         #endregion fields
 
@@ -223,7 +223,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                 if (this.hmHibernate == value) //nothing to change
                     return;
 
-                if (value == HibernateMode.Full)
+                if (value == HibernateMode.NullHibernateMode)
                 {
                     if ((this.hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
@@ -358,8 +358,8 @@ namespace DorreVan.PCHealthSecurity.Windows
 
                 BindPCUpdates();
 
-                this.inetMonitorControl.Hibernation = HibernateMode.Full;
-                this.BatteryHealthControl.Hibernation = HibernateMode.Full;
+                this.inetMonitorControl.Hibernation = HibernateMode.NullHibernateMode;
+                this.BatteryHealthControl.Hibernation = HibernateMode.NullHibernateMode;
                 
                 return null;
             }, null);
@@ -728,9 +728,9 @@ namespace DorreVan.PCHealthSecurity.Windows
                     {
                         Rectangle panelColor = (Rectangle)VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(VisualTreeHelper.GetChild(driveListBox, 0), i), 0), 1), 2);
 
-                        if (animPanelFill.From != null && animPanelFill.To != null)
+                        if (animPanelColor.To != null)
                         {
-                            double diff = Math.Abs(((double)animPanelFill.From) - (double)animPanelFill.To) / rect_width;
+                            double diff = Math.Abs(panelColor.Width - (double)animPanelColor.To) / rect_width;
                             if (diff > 0.01)
                             {
                                 panelColor.BeginAnimation(Rectangle.WidthProperty, animPanelColor);

@@ -7,7 +7,6 @@ using DorreVan.PCHealthSecurity.Lib;
 using DorreVan.Common.SystemStatus;
 using System.Collections.ObjectModel;
 using DorreVan.Common.Content;
-using DorreVan.Common.Diagnostics;
 using DorreVan.Common.Interfaces;
 
 namespace DorreVan.PCHealthSecurity.Windows
@@ -79,7 +78,7 @@ namespace DorreVan.PCHealthSecurity.Windows
             }
         }
 
-        HibernateMode hmHibernate = HibernateMode.Normal;
+        HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 
         #region IHibernate Members
 
@@ -94,22 +93,22 @@ namespace DorreVan.PCHealthSecurity.Windows
                 if (hmHibernate != value)
                 {
                     // Man up
-                    if (value == HibernateMode.Normal)
+                    if (value == HibernateMode.NullHibernateMode)
                     {
-                        if ((hmHibernate & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                        if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             UnHibernateUIElementMode();
-                        if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             UnHibernateServicesMode();
-                        if ((hmHibernate & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             UnHibernateBindingMode();
                     }
                     else
                     {// Hibernate to a "higher degree"
-                        if ((value & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             HibernateBindingMode();
-                        if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             HibernateServicesMode();
-                        if ((value & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                        if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             HibernateUIElementMode();
                     }
                     hmHibernate = value;

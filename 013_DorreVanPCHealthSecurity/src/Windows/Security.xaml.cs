@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using DorreVan.PCHealthSecurity.Lib;
 using DorreVan.Common.SystemStatus;
-using DorreVan.Common.Diagnostics;
 using DorreVan.Common.Interfaces;
 
 namespace DorreVan.PCHealthSecurity.Windows
@@ -99,7 +98,7 @@ namespace DorreVan.PCHealthSecurity.Windows
         /// <summary>
         /// Current Hibernate-ness configuration.
         /// </summary>
-        HibernateMode hmHibernate = HibernateMode.Normal;
+        HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 
         /// <summary>
         /// Gets or sets the hibernate.
@@ -112,22 +111,22 @@ namespace DorreVan.PCHealthSecurity.Windows
                 if (hmHibernate != value)
                 {
                     // Man up
-                    if (value == HibernateMode.Normal)
+                    if (value == HibernateMode.NullHibernateMode)
                     {
-                        if ((hmHibernate & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                        if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             UnHibernateUIElementMode();
-                        if ((hmHibernate & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             UnHibernateServicesMode();
-                        if ((hmHibernate & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             UnHibernateBindingMode();
                     }
                     else
                     {// Hibernate to a "higher degree"
-                        if ((value & HibernateMode.HibernateBindings) == HibernateMode.HibernateBindings)
+                        if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                             HibernateBindingMode();
-                        if ((value & HibernateMode.HibernateServices) == HibernateMode.HibernateServices)
+                        if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                             HibernateServicesMode();
-                        if ((value & HibernateMode.HibernateUIElement) == HibernateMode.HibernateUIElement)
+                        if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                             HibernateUIElementMode();
                     }
                     hmHibernate = value;

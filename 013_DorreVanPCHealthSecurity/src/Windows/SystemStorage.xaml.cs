@@ -35,7 +35,7 @@ namespace DorreVan.PCHealthSecurity.Windows
         String _currentListBoxName = null; // If this is not null, this is the ListBox we need to select after databinding finishes.
         int _currentItemIndex = -1;
 
-        HibernateMode hmHibernate = HibernateMode.AllAlive;
+        HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 
         public SystemStorage()
         {
@@ -314,7 +314,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         = RamDriveListBox.SelectedIndex
                         = UnknownDriveListBox.SelectedIndex
                         = NoRootDirectoryDriveListBox.SelectedIndex = -1;
-                    FixedDriveListBox.Visibility
+                    FixedContentControl.Visibility
                         = CDRomContentControl.Visibility
                         = NetworkContentControl.Visibility
                         = RamContentControl.Visibility
@@ -332,7 +332,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         = UnknownDriveListBox.SelectedIndex
                         = NoRootDirectoryDriveListBox.SelectedIndex = -1;
                     RemovableContentControl.Visibility
-                        = FixedDriveListBox.Visibility
+                        = FixedContentControl.Visibility
                         = NetworkContentControl.Visibility
                         = RamContentControl.Visibility
                         = UnknownContentControl.Visibility
@@ -350,7 +350,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         = NoRootDirectoryDriveListBox.SelectedIndex = -1;
                     RemovableContentControl.Visibility
                         = CDRomContentControl.Visibility
-                        = FixedDriveListBox.Visibility
+                        = FixedContentControl.Visibility
                         = RamContentControl.Visibility
                         = UnknownContentControl.Visibility
                         = NoRootDirectoryContentControl.Visibility = Visibility.Collapsed;
@@ -368,7 +368,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                     RemovableContentControl.Visibility
                         = CDRomContentControl.Visibility
                         = NetworkContentControl.Visibility
-                        = FixedDriveListBox.Visibility
+                        = FixedContentControl.Visibility
                         = UnknownContentControl.Visibility
                         = NoRootDirectoryContentControl.Visibility = Visibility.Collapsed;
                 }
@@ -386,7 +386,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         = CDRomContentControl.Visibility
                         = NetworkContentControl.Visibility
                         = RamContentControl.Visibility
-                        = FixedDriveListBox.Visibility
+                        = FixedContentControl.Visibility
                         = NoRootDirectoryContentControl.Visibility = Visibility.Collapsed;
                 }
                 else if (NoRootDirectoryDriveListBox.Items.Count > 0)
@@ -404,7 +404,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         = NetworkContentControl.Visibility
                         = RamContentControl.Visibility
                         = UnknownContentControl.Visibility
-                        = FixedDriveListBox.Visibility = Visibility.Collapsed;
+                        = FixedContentControl.Visibility = Visibility.Collapsed;
                 }
             }
             else
@@ -428,18 +428,18 @@ namespace DorreVan.PCHealthSecurity.Windows
                     return;
                 }
 
-                if (value == HibernateMode.AllAlive)
+                if (value == HibernateMode.NullHibernateMode)
                 {
                     // Un-hibernate
-                    if ((hmHibernate & HibernateMode.UIElement) == HibernateMode.UIElement)
+                    if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         UnHibernateUIElementMode();
                     }
-                    if ((hmHibernate & HibernateMode.Services) == HibernateMode.Services)
+                    if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         UnHibernateServicesMode();
                     }
-                    if ((hmHibernate & HibernateMode.Binding) == HibernateMode.Binding)
+                    if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         UnHibernateBindingMode();
                     }
@@ -447,15 +447,15 @@ namespace DorreVan.PCHealthSecurity.Windows
                 else
                 {
                     // Hibernate
-                    if ((value & HibernateMode.Binding) == HibernateMode.Binding)
+                    if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         HibernateBindingMode();
                     }
-                    if ((value & HibernateMode.Services) == HibernateMode.Services)
+                    if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         HibernateServicesMode();
                     }
-                    if ((value & HibernateMode.UIElement) == HibernateMode.UIElement)
+                    if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         HibernateUIElementMode();
                     }

@@ -562,7 +562,7 @@ namespace DorreVan.PCHealthSecurity.Windows
             objMBPanel.AdvisorMessageBoxCallback = null;
             objMBPanel.AdvisorMessageBoxImage = AdvisorMessageBoxImage.Information;
             objMBPanel.AdvisorMessageBoxButton = AdvisorMessageBoxButton.None;
-            ((Window)objMBPanel).Title = PillarContent.Current.GetNodeValue("Warranty.PIIReqInfoTitle");
+            ((Window)objMBPanel).Title = PillarContent.Current.GetNodeValue("Warranty.PIIInfoReqTitle");
             objMBPanel.MessageText = strMsg;
             objMBPanel.HelpLink = null;
             objMBPanel.MessageDetail = "e.Exception.Message";
@@ -617,7 +617,7 @@ namespace DorreVan.PCHealthSecurity.Windows
             }
         }
 
-        HibernateMode hmHibernate = HibernateMode.UnHibernate;
+        HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 
         public HibernateMode Hibernation
         {
@@ -632,37 +632,37 @@ namespace DorreVan.PCHealthSecurity.Windows
                     return;
                 }
 
-                if (value == HibernateMode.UnHibernate)
+                if (value == HibernateMode.NullHibernateMode)
                 {
 
-                    if ((hmHibernate & HibernateMode.DataConext) == HibernateMode.DataConext)
+                    if ((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         UnHibernateUIElementMode();
                     }
 
-                    if ((hmHibernate & HibernateMode.ServicesDriven) == HibernateMode.ServicesDriven)
+                    if ((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         UnHibernateServicesMode();
                     }
 
-                    if ((hmHibernate & HibernateMode.RealTime) == HibernateMode.RealTime)
+                    if ((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         UnHibernateBindingMode();
                     }
                 }
                 else
                 {
-                    if ((value & HibernateMode.RealTime) == HibernateMode.RealTime)
+                    if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
                     {
                         HibernateBindingMode();
                     }
 
-                    if ((value & HibernateMode.ServicesDriven) == HibernateMode.ServicesDriven)
+                    if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
                     {
                         HibernateServicesMode();
                     }
 
-                    if ((value & HibernateMode.DataConext) == HibernateMode.DataConext)
+                    if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
                     {
                         HibernateUIElementMode();
                     }
