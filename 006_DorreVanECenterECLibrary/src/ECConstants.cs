@@ -2,7 +2,7 @@ using System;
 
 namespace DorreVan.ECenter.ECLibrary
 {
-    class ECConstants
+    public class ECConstants
     {
         public static string default_ECInternalDataFileName = "_HPECinfo.xml";
         public static string default_ECInternalLogFileName = "_HPEC.log";

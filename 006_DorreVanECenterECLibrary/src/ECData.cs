@@ -391,7 +391,7 @@ namespace DorreVan.ECenter.ECLibrary
                currenturl=priURI;
                tryAlternate=false;
             }
-            else if (altURI.Length<0)
+            else if (altURI.Length==0)
             {
                continue;
             }
@@ -560,7 +560,7 @@ namespace DorreVan.ECenter.ECLibrary
                if (xp==null)
                {
                   // flip from activity to orphan
-                  if (exp.Kind==ECExperience.ActionKind.Activity)
+                  if (exp.Kind==ECExperience.ACTIVITY)
                   {
                      ECLogger.Log(String.Format("Removing old item '{0}' from what's new leaves orphan.",exp.Guid));
                      if (cat2!=null)
@@ -606,6 +606,7 @@ namespace DorreVan.ECenter.ECLibrary
             cat.ImageUrl=null;
             cat.Unhideable=true;
             cat.Feed="default";
+            cat.Keeper=true;
             AddHidden(cat);
          }
          else
@@ -904,7 +905,7 @@ namespace DorreVan.ECenter.ECLibrary
                if (test==null)
                {
                   // flip from activity to orphan
-                  if (exp.Kind==ECExperience.ActionKind.Activity)
+                  if (exp.Kind==ECExperience.ACTIVITY)
                   {
                      ECLogger.Log(String.Format("Moving activity '{0}' to orphan category",exp.Guid));
                      if (orphan!=null)
@@ -1010,7 +1011,7 @@ namespace DorreVan.ECenter.ECLibrary
                exp.Keeper=true;
                exp.Feed=currenturl;
                exp.Title=displayName;
-               exp.Kind=ECExperience.ActionKind.Activity;
+               exp.Kind=ECExperience.ACTIVITY;
                // setup some helpful default info
                string publisher=uninstall.GetValue("Publisher",null) as string;
                if (publisher!=null)
@@ -1184,7 +1185,7 @@ namespace DorreVan.ECenter.ECLibrary
          Collection<ECExperience> exps=getAllExperiences();
          foreach (ECExperience exp in exps)
          {
-            if (exp.Kind==ECExperience.ActionKind.Activity)
+            if (exp.Kind==ECExperience.ACTIVITY)
             {
                findARPBitmap(name2icon,exp);
             }
@@ -1266,7 +1267,7 @@ namespace DorreVan.ECenter.ECLibrary
          // Initialize namespace context pointing into the xml feed
          XmlNamespaceManager mgr=new XmlNamespaceManager(feed.NameTable);
          mgr.AddNamespace("hpec","http://feeds.example/ns/ExpCenter.htm");
-         mgr.AddNamespace("hpswc","http://feeds.example/ns/SWComponent.htm");
+         mgr.AddNamespace("hpswc","http://components.vendor.example/feeds/ww/ns/SWComponent.htm");
          Nsmgr=mgr;
 
          Stream stream=getCachedStreamWithTTL(url);
@@ -1731,7 +1732,7 @@ namespace DorreVan.ECenter.ECLibrary
             if (exp==null)
             {
                exp=new ECExperience(tmpguid);
-               exp.Kind=ECExperience.ActionKind.Opportunity;
+               exp.Kind=ECExperience.OPPORTUNITY;
             }
 
             // if known valid guids exist for this experience, filter
@@ -1830,7 +1831,7 @@ namespace DorreVan.ECenter.ECLibrary
             string tmpinstall=readRSSItemValue(feed,"hpswc:install");
             if (tmplaunch!=null || tmpinstall!=null)
             {
-               exp.Kind=ECExperience.ActionKind.Activity;
+               exp.Kind=ECExperience.ACTIVITY;
                string launchButton=readRSSItemAttribValue(feed,"hpswc:launch","button");
                string installButton=readRSSItemAttribValue(feed,"hpswc:install","button");
                if (tmplaunch!=null)
@@ -2417,7 +2418,7 @@ namespace DorreVan.ECenter.ECLibrary
          swfilter=readRSSItemXml(feed,"hpswc:swFilters");
          if (swfilter!=null)
          {
-            if (!ECUtil.SriniFilter(swfilter))
+            if (!ECUtil.ZalrilioFilter(swfilter))
             {
                ECLogger.Log(String.Format("Filtering '{0}'; software filter returned false", debuginfo));
                return false;

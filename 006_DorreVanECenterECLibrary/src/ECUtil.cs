@@ -166,7 +166,7 @@ namespace DorreVan.ECenter.ECLibrary
                                          , "yyyy-MM-dd'T'HH:mm:ss.FFF z"
                                          , "yyyy-MM-dd'T'HH:mm:ss.FFFz"
             };
-            DateTime t = Now();
+            DateTime t = System.DateTime.Now;
 
             try
             {
@@ -437,7 +437,7 @@ namespace DorreVan.ECenter.ECLibrary
                 {
                     try
                     {
-                        if (ECConstants.MaxCachedDataAge < (File.GetLastWriteTime(filepath) - File.GetCreationTime(filepath)))
+                        if (ECConstants.MaxCachedDataAge < (DateTime.Now - File.GetLastWriteTime(filepath)))
                         {
                             File.Delete(filepath);
                         }
@@ -677,7 +677,7 @@ namespace DorreVan.ECenter.ECLibrary
             {
                 var cp = new ConditionsProcessor();
                 cp.ConditionsStatement = cdata; // take simple condition statement
-                cp.ConditionsType = ConditionsProcessor.ConditionsTypeEnum.Content; // assume its content for now
+                cp.ConditionsType = ConditionsProcessor.ConditionsTypeEnum.HPEC; // a feed's swFilters hold HPEC conditions
                 r = cp.Evaluate(); // evaluate filter condition at runtime.
             }
             catch (Exception e)
