@@ -248,7 +248,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
                         // the temp file is discarded.
                         if (CeeManager.isUserOptedIn())
                         {
-                            string endTime = String.Format("{0:MM/dd/yyyy hh:mm:ss UTC}", DateTime.Now.ToUniversalTime());
+                            string endTime = String.Format("{0:MM/dd/yyyy HH:mm:ss UTC}", DateTime.Now.ToUniversalTime());
                             ceeLog.addSessionAttribute("end", endTime);                            
                             saveToCeeFile(ceeLog);
                             // launchCeement wraps start failures in CeeManagerException. The empty
@@ -351,7 +351,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
             ceeLog.addSessionAttribute("version", appInfo.Version);
 
             // Record app launch time on sessio-tracking attribute.
-            string launchTime = String.Format("{0:MM/dd/yyyy hh:mm:ss UTC}",
+            string launchTime = String.Format("{0:MM/dd/yyyy HH:mm:ss UTC}",
                                               DateTime.Now.ToUniversalTime());
             ceeLog.addSessionAttribute("start", launchTime);
 

@@ -1,18 +1,24 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
+using DorreVan.Common.Ceement.CeeWriter;
 using DorreVan.Common.Interfaces;
 
 namespace DorreVan
 {
     /// <summary>
-    /// The start of DorreVan: it creates the pillars and the main frame that hosts them.
+    /// The start of DorreVan: it creates the pillars and the main frame that hosts them, and takes
+    /// the pillars' usage records to the usage log.
     /// </summary>
-    public partial class App : Application
+    public partial class App : Application, ICeementTracker
     {
+        private AdvisorCeeWriter ceeWriter;
+
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
             Properties["viewmode"] = AppViewMode.STANDARD.ToString();
+            ceeWriter = new AdvisorCeeWriter();
 
             MainFrame frame = new MainFrame();
             MainWindow = frame;
@@ -28,6 +34,14 @@ namespace DorreVan
                 new DorreVan.PCHealthSecurity.Windows.PCHealthSecurity(),
                 new DorreVan.PCAlerts.Windows.PCAlerts()
             };
+        }
+
+        /// <summary>Writes a usage record as an element of the usage log, with what was done as its "action".</summary>
+        public void TrackCeement(object trigger, CTrackElementInfo trackInfo, bool isAppending)
+        {
+            Hashtable attributes = new Hashtable(trackInfo.KeyValuePairs);
+            attributes["action"] = trackInfo.Action.ToString();
+            ceeWriter.writeElement(trackInfo.ElementName, trackInfo.ElementType ?? trackInfo.Action.ToString(), attributes);
         }
     }
 }

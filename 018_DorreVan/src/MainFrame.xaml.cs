@@ -100,11 +100,24 @@ namespace DorreVan
             get { return this; }
         }
 
+        /// <summary>Records a click on <paramref name="sender"/> in the usage log, through the application.</summary>
         public void CreateTrackingRecord(object sender, MouseButtonEventArgs args, object param, object parentWindow)
         {
             FrameworkElement element = sender as FrameworkElement;
-            Log.Info(string.Format("Track {0} {1} {2} in {3}", element == null ? sender : element.Name,
-                args == null ? string.Empty : args.ChangedButton.ToString(), param, parentWindow));
+            CTrackElementInfo record = new CTrackElementInfo();
+            record.ElementName = element == null || string.IsNullOrEmpty(element.Name) ? sender.GetType().Name : element.Name;
+            record.ElementType = sender.GetType().Name;
+            record.Action = ActionType.click;
+            record.TrackTimestamp = DateTime.Now;
+            if (param != null)
+            {
+                record.KeyValuePairs["param"] = param.ToString();
+            }
+            if (parentWindow != null)
+            {
+                record.KeyValuePairs["window"] = parentWindow.GetType().Name;
+            }
+            ((ICeementTracker)Application.Current).TrackCeement(sender, record, false);
         }
 
         public MessageBoxPanel AdvisorMessageBox
