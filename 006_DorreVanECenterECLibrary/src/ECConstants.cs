@@ -16,6 +16,8 @@ namespace DorreVan.ECenter.ECLibrary
         public static string ECCacheDirectory = PROGRAMDATA + "\\" + HP_ADVISOR_PILLAR_LOCATION + "\\" + HP_ADVISOR_PILLAR_ECENTER_LOCATION + "\\Cache\\";
         public static string default_ECInternalLogFile = default_ECInternalLogDirectory + "\\" + default_ECInternalLogFileName;
         public static string ECAlternateFeedSuffix = "-Alternate";
+        // The experiences for the user, kept for the dock's popup (ECDataSerializer)
+        public static string ECForYouFile = System.IO.Path.Combine(DorreVan.Common.Utility.HPCultureInfo.appDataFolder, "ECForYou.xml");
         public static int default_MaximumLogFileSize = 1048576;
 
         public static string DelimeterString = " ";

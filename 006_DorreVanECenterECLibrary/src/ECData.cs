@@ -465,6 +465,40 @@ namespace DorreVan.ECenter.ECLibrary
          }
       }
 
+      /// <summary>True when the next tick reads the feeds: they are due, or something changed.</summary>
+      public bool isUpdateRequired()
+      {
+         return needUpdate || ECUtil.Now().CompareTo(nextUpdate)>0;
+      }
+
+      /// <summary>Makes the next tick read the feeds.</summary>
+      public bool NeedUpdate
+      {
+         set { needUpdate=value; }
+      }
+
+      /// <summary>Reads the feeds now, such as once the user has agreed to their use.</summary>
+      public void RemoteRead()
+      {
+         doReads();
+      }
+
+      /// <summary>Stops watching the installed programs (while the page sleeps).</summary>
+      public void RegistryMonitorsSTOP()
+      {
+         regmon32.Stop();
+         regmon64a.Stop();
+         regmon64b.Stop();
+      }
+
+      /// <summary>Watches the installed programs again.</summary>
+      public void RegistryMonitorsRUN()
+      {
+         regmon32.Start();
+         regmon64a.Start();
+         regmon64b.Start();
+      }
+
       public void tick()
       {
          if (ECUtil.Now().CompareTo(nextUpdate)>0)

@@ -31,6 +31,7 @@ namespace DorreVan
         {
             return new IPillar[]
             {
+                new DorreVan.ECenter.ECenter(),
                 new DorreVan.PCHealthSecurity.Windows.PCHealthSecurity(),
                 new DorreVan.PCAlerts.Windows.PCAlerts()
             };

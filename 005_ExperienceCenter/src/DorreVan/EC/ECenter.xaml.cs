@@ -31,14 +31,14 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using DorreVan.Common.Utility;
 using DorreVan.Common.Utility.Logging;
-using DorreVan.EC.ECLibrary;
+using DorreVan.ECenter.ECLibrary;
 using DorreVan.Common.Interfaces;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using DorreVan.Common.SystemStatus;
 using System.ComponentModel;
 
-namespace DorreVan.EC
+namespace DorreVan.ECenter
 {
 	/// <summary>
 	/// Interaction logic for ECenter.xaml
@@ -46,19 +46,12 @@ namespace DorreVan.EC
 
 	public partial class ECenter : Page, IPillar, IHibernate, IInitialized, ICeementTracker
 	{
-        /// <summary>
-        /// Every constructor call overwrites this, so it always refers to the most recently
-        /// constructed page.
-        /// </summary>
-        public static ECenter singleton = null; // this is expected to fail if we have more than one ECenter
         private DispatcherTimer dt_fc = new DispatcherTimer();
 		/// <summary>
 		/// Serializes AttachNetworkMonitor and _connInfo_PropertyChanged, so neither can replace or
 		/// null _inetMon and _connInfo while the other is reading them.
 		/// </summary>
 		private object _networkLock = new object();
-		static string LogSource = "ECenter";
-        
         /// <summary>
         /// Debounce timer: each ShownCategories change stops and restarts it, so its tick fires
         /// only after the collection has been quiet for one second. It is created in
@@ -75,65 +68,17 @@ namespace DorreVan.EC
         /// longer restart coll_timer, and OnLoaded takes its re-check branch.
         /// </summary>
         bool collectionInitialized = false;
-        /// <summary>
-        /// Navigation level: both flags false means the carousel, only inChosenCategory means the
-        /// offer list, and both true means an offer's detail. The key, dot and removal handlers
-        /// branch on these flags.
-        /// </summary>
-        bool inOfferDetail = false;
-        bool inChosenCategory = false;
-
 		/// <summary>
 		/// The set of hibernation modes currently applied; None means fully active.
 		/// </summary>
-		private HibernateMode hmHibernate = HibernateMode.None;
+		private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
 		
-		public ECenter()
-		{
-            singleton = this;
-			// _pillarContent is built in the constructor, so the PathImageBttn and TextImageBttn
-			// getters never find it null.
-			InitPillarContent();
-		}
-
 #region EventosFacts
-
-        DispatcherTimer dispatcherTimer;
-        private IPillarContent _pillarContent = null;
-        private IMainFrame _mainFrame = null;
 
 
         // ////////////////////////////
         // Events
         #region Events
-        public static readonly RoutedEvent OpenRichMediaEvent = EventManager.RegisterRoutedEvent("OpenRichMedia", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ECenter));
-        /// <summary>
-        /// GoOfferDetail casts OriginalSource to ECExperience, so whoever raises this event must
-        /// pass the experience as the event source.
-        /// </summary>
-        public event RoutedEventHandler OpenRichMedia
-        {
-            add { AddHandler(OpenRichMediaEvent, value); }
-            remove { RemoveHandler(OpenRichMediaEvent, value); }
-        }
-
-        /// <summary>
-        /// Raised with a null source by Experiences_CollectionChanged when the offer being shown
-        /// leaves its category; OnOfferRemoved then falls back to the offer list.
-        /// </summary>
-        public static readonly RoutedEvent OfferRemovedEvent = EventManager.RegisterRoutedEvent("OfferRemoved", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ECenter));
-        public event RoutedEventHandler OfferRemoved
-        {
-            add { AddHandler(OfferRemovedEvent, value); }
-            remove { RemoveHandler(OfferRemovedEvent, value); }
-        }
-
-        public static readonly RoutedEvent ScreenChangedEvent = EventManager.RegisterRoutedEvent("ScreenChanged", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(ECenter));
-        public event RoutedEventHandler ScreenChanged
-        {
-            add { AddHandler(ScreenChangedEvent, value); }
-            remove { RemoveHandler(ScreenChangedEvent, value); }
-        }
         #endregion
         #endregion
 
@@ -187,11 +132,8 @@ namespace DorreVan.EC
 
 					// Because it only subscribes while the connection is in one of these states,
 					// the handler exists to catch a move out of them.
-					if ((_connInfo.NetworkState == NetworkState.GoodConnection) ||
-						(_connInfo.NetworkState == NetworkState.LimitedConnection) ||
-						(_connInfo.NetworkState == NetworkState.LimitedInternetAccess) ||
-						(_connInfo.NetworkState == NetworkState.FoundInternetDevices) ||
-                        (_connInfo.NetworkState == NetworkState.ExhaustedQuota)
+					if ((_connInfo.NetworkState != NetworkState.NO_CONFIG) &&
+						(_connInfo.NetworkState != NetworkState.NOT_CONNECTED)
 						)
 					{
 						_connInfo.PropertyChanged += new PropertyChangedEventHandler(_connInfo_PropertyChanged);
@@ -217,13 +159,10 @@ namespace DorreVan.EC
 					switch(e.PropertyName)
 					{
 						case "NetworkState":
-							// These are the same five states as in AttachNetworkMonitor; a change
-							// to any state outside them is what triggers the work below.
-							if (   (_connInfo.NetworkState != NetworkState.GoodConnection)
-								&& (_connInfo.NetworkState != NetworkState.LimitedConnection)
-								&& (_connInfo.NetworkState != NetworkState.LimitedInternetAccess)
-								&& (_connInfo.NetworkState != NetworkState.FoundInternetDevices)
-                                && (_connInfo.NetworkState != NetworkState.ExhaustedQuota)
+							// These are the unconnected states of AttachNetworkMonitor; a change
+							// into them is what triggers the work below.
+							if (   (_connInfo.NetworkState == NetworkState.NO_CONFIG)
+								|| (_connInfo.NetworkState == NetworkState.NOT_CONNECTED)
 								)
 							{
 								try
@@ -276,37 +215,6 @@ namespace DorreVan.EC
 		// /////////////////////
 		// IPillar:Load
 
-		/// <summary>
-		/// Method is called at startup and when the pillar is activated
-		/// </summary>
-		void IPillar.Load()
-		{
-			Console.WriteLine("Performing IPillar.Load() Method.");
-            // Loading the XAML ends the page's initialization, which runs OnInitialized, so named
-            // elements and storyboards get wired during this call.
-            InitializeComponent();
-		}
-
-		// /////////////////////
-		// IPillar:PathImageBttn
-        string IPillar.PathImageBttn
-        {
-            get
-            {
-                // The root and the node value are joined with no separator added, e.g. "root/" and
-                // "img/icon.png" give "root/img/icon.png".
-                return String.Format("{0}{1}", _pillarContent.PillarRoot, _pillarContent.GetNodeValue("Pillar.Icon.Image.Source"));
-            }
-        }
-        
-        string IPillar.TextImageBttn
-        {
-            get
-            {
-                return _pillarContent.GetNodeValue("Pillar.Title");
-            }
-        }
-
         public bool DisplayShortcutInDock
         {
             get
@@ -318,58 +226,6 @@ namespace DorreVan.EC
                 _displayShortcutInDock = value;
             }
         }
-
-        /// <summary>
-        /// Only a Hashtable is acted on, and every key is cast to string, so a non-string key
-        /// throws InvalidCastException. The first CATEGORY or OFFERS key ends the method, and
-        /// Hashtable order is undefined, so at most one of them is handled. CATEGORY goes through
-        /// the GoToCategory setter; OFFERS does nothing.
-        /// </summary>
-        void IPillar.ActivateByParam(Object _param)
-		{
-			Hashtable hashtable = _param as Hashtable;
-
-			if (hashtable != null)
-			{
-				foreach (string key in hashtable.Keys)
-				{
-					switch (key)
-					{
-                        case "CATEGORY":
-                            // A null value reaches the GoToCategory setter, whose ToLower call
-                            // throws NullReferenceException.
-                            GoToCategory = (string)hashtable[key];
-                            return;
-                        case "OFFERS":
-							return;
-					}
-				}
-			}
-		}
-		string IPillar.UID
-		{
-			get {
-				return "ECENTER";
-			}
-		}
-
-		/// <summary>
-		/// Returns a new empty list on every call, so changes made by callers are not kept.
-		/// </summary>
-		public IList<PillarPreferences> Preferences
-		{
-			get
-			{
-				return new List<PillarPreferences>();
-			}
-		}
-
-
-        IMainFrame IPillar.MainFrame
-		{
-			set { _mainFrame = value; }
-			get { return _mainFrame; }
-		}
 
 		// /////////////////////
 		// IHibernate:IPillar
@@ -389,32 +245,32 @@ namespace DorreVan.EC
 				if (hmHibernate != value)
 				{
 
-					if (value == HibernateMode.None)
+					if (value == HibernateMode.NullHibernateMode)
 					{
-						if (((hmHibernate & HibernateMode.UIElement) == HibernateMode.UIElement))
+						if (((hmHibernate & HibernateMode.UIElementMode) == HibernateMode.UIElementMode))
 						{
 							UnHibernateUIElementMode();
 						}
-						if (((hmHibernate & HibernateMode.Services) == HibernateMode.Services))
+						if (((hmHibernate & HibernateMode.ServicesMode) == HibernateMode.ServicesMode))
 						{
 							UnHibernateServicesMode();
 						}
-						if (((hmHibernate & HibernateMode.Binding) == HibernateMode.Binding))
+						if (((hmHibernate & HibernateMode.BindingMode) == HibernateMode.BindingMode))
 						{
 							UnHibernateBindingMode();
 						}
 					}
 					else
 					{
-						if ((value & HibernateMode.Binding) == HibernateMode.Binding)
+						if ((value & HibernateMode.BindingMode) == HibernateMode.BindingMode)
 						{
 							HibernateBindingMode();
 						}
-						if ((value & HibernateMode.Services) == HibernateMode.Services)
+						if ((value & HibernateMode.ServicesMode) == HibernateMode.ServicesMode)
 						{
 							HibernateServicesMode();
 						}
-						if ((value & HibernateMode.UIElement) == HibernateMode.UIElement)
+						if ((value & HibernateMode.UIElementMode) == HibernateMode.UIElementMode)
 						{
 							HibernateUIElementMode();
 						}
@@ -472,17 +328,6 @@ namespace DorreVan.EC
 #endregion
         #region methods
 
-        // ////////////////////
-        // initPillarContent
-        private void InitPillarContent()
-        {
-            //Initialization in main class 
-            _pillarContent = new PillarContent();
-
-            //set main resources
-            Utilities.SetPillarContentObject(_pillarContent);
-        }
-
         /// <summary>
         /// Storyboards are cloned and handlers wired before the consent check, because
         /// WatchCategories may run the collection handler at once. Consent comes from
@@ -492,6 +337,7 @@ namespace DorreVan.EC
         protected override void OnInitialized(EventArgs e)
         {
             base.OnInitialized(e);
+            InitECDataTimer();
             setupAnimations();
             this.SizeChanged += new SizeChangedEventHandler(OnSizeChanged);
             OpenRichMedia += new RoutedEventHandler(GoOfferDetail);
@@ -614,6 +460,14 @@ namespace DorreVan.EC
 
             AttachNetworkMonitor();
             SetCeementData(PillarName, typeof(System.Windows.Window).Name, null, ActionType.show);
+
+            ECLogger.Log(ECLogger.Pri.RUDE, LogSource, "PageLoaded Event Popped.");
+            Exception ex = GetSourceData();
+            if (ex != null)
+            {
+                ECLogger.Log(String.Format("Caught unexpected exception in loading page:{0}", ex.Message));
+                ECLogger.Log(ECLogger.Pri.ERROR, LogSource, ex.Message, ex);
+            }
         }
 		/// <summary>
 		/// Every key is marked handled, including keys with no case here, so KeyDown never reaches
@@ -671,23 +525,6 @@ namespace DorreVan.EC
 			e.Handled = true;
 		}
 
-        private void OnSizeChanged(object sender, SizeChangedEventArgs e)
-        {
-
-           double height  = e.NewSize.Height;
-           double width = e.NewSize.Width;
-
-           // Only aspect ratios up to 1.75 rescale; wider windows keep the previous heights.
-           // Example: 1600×1000 gives a ratio of 1.6, so the detail box becomes 684.25/1.6 ≈ 427.7
-           // and the scrollbar 614.25/1.6 ≈ 383.9. A zero height gives an infinite ratio and fails
-           // the test.
-           if (width > 0 && (width / height) <= 1.75)
-           {
-               categoryDetailBox.Height = 684.25 / (width / height) ;
-               OFFERS_Scrollbar.Height = 614.25 / (width / height) ;
-           }
-        }
-
 		/// <summary>
 		/// Consent is stored both in ECData and in Utilities.AllowToUpdate, so a later
 		/// OnInitialized skips the opt-in screen. WatchCategories must run first because it creates
@@ -735,154 +572,7 @@ namespace DorreVan.EC
             mediaPlayer.Content = null;
             inOfferDetail = false;
 		}
-		/// <summary>
-		/// Every action of Kind 1 sets the player's source and type, so with several such actions
-		/// the last one wins; with none, Source is not set here. A non-absolute Parameter makes the
-		/// Uri constructor throw UriFormatException.
-		/// </summary>
-		private void GoOfferDetail(Object o, RoutedEventArgs e)
-		{
-            this.ShowL2Back = false;
-            this.ShowL3Back = true;
-
-            ECExperience experience = (ECExperience)e.OriginalSource;
-
-            // Must set otherwise ListBox may reject our focus command
-            categoryOffersList.SelectedItem = experience;
-
-			foreach (var act in experience.Actions)
-			{
-				if (act.Kind == 1)
-				{
-					mediaPlayer.Source = new Uri(act.Parameter);
-					mediaPlayer.SetType(act.MIMEType);
-				}
-			}
-            inOfferDetail = true;
-			transitionOfferDetail.Begin(this);
-		}
-
-		/// <summary>
-		/// Only the detail level reacts; at the list or carousel level a removed offer needs no
-		/// navigation.
-		/// </summary>
-		private void OnOfferRemoved(Object o, RoutedEventArgs e)
-		{
-
-			if (inOfferDetail)
-			{
-				this.GoOffers(null, null);
-			}
-		}
-
-		/// <summary>
-		/// Attached to a category's Experiences when that category is chosen. It acts only in offer
-		/// detail and only on Remove, checking whether the selected offer is still in the
-		/// carousel's selected category. Example: while viewing B, removing A leaves IndexOf(B) at
-		/// 0 or above and nothing happens; removing B gives -1 and raises OfferRemoved.
-		/// </summary>
-		private void Experiences_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-		{
-			if (!inOfferDetail)
-			{
-				return;
-			}
-
-			if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
-			{
-                ECCategory selectedCat = (ECCategory)categoriesContainer.SelectedItem;
-                ECExperience selected = (ECExperience)categoryOffersList.SelectedItem;
-
-                if (selectedCat.Experiences.IndexOf(selected) == -1)
-				{
-                    RaiseEvent(new RoutedEventArgs(OfferRemovedEvent, null));
-				}
-			}
-		}
-
-		private void OffersListScrollUp(Object o, RoutedEventArgs e)
-		{
-            ScrollViewer sv = FindOffersListScroll();
-            if (sv != null)
-            {
-                sv.PageUp();
-            }
-		}
-
-		private void OffersListScrollDown(Object o, RoutedEventArgs e)
-		{
-            ScrollViewer sv = FindOffersListScroll();
-            if (sv != null)
-            {
-                sv.PageDown();
-            }
-		}
-
-        private void OnScrollThumbMove(Object o, RoutedEventArgs e)
-        {
-            ScrollViewer sv = FindOffersListScroll();
-            if (sv != null)
-            {
-                // The thumb's Maximum is set to ScrollableHeight in FindOffersListScroll, so its
-                // value maps one to one onto the vertical offset.
-                sv.ScrollToVerticalOffset(OFFERS_ScrollThumb.Value);
-            }
-        }
-
-        /// <summary>
-        /// PreviewMouseWheel fires before the list scrolls, so this reads the old offset;
-        /// OnScrollChanged then writes the new one.
-        /// </summary>
-        private void OnOffersScroll(Object o, MouseWheelEventArgs e)
-        {
-            ScrollViewer sv = FindOffersListScroll();
-            if (sv != null)
-            {
-                OFFERS_ScrollThumb.Value = sv.VerticalOffset;
-            }
-        }
-
-        private void OnScrollChanged(Object o, ScrollChangedEventArgs args)
-        {
-            ScrollViewer sv = FindOffersListScroll();
-            if (sv != null)
-            {
-                OFFERS_ScrollThumb.Value = sv.VerticalOffset;
-            }
-        }
-        
 		#region Category and Offer list methods
-
-        /// <summary>
-        /// Maps the selected item's Tag to a filter; ALL and any unknown tag give NONE. The null
-        /// check covers calls that arrive before the carousel field is assigned. Also called from
-        /// OnCategoryChosen, so a newly chosen category gets the filter already picked.
-        /// </summary>
-        private void OnFilterChange(Object o, RoutedEventArgs e)
-        {
-            if (categoriesContainer == null)
-            {
-                return;
-            }
-            ECCategory selectedCat = (ECCategory)categoriesContainer.SelectedItem;
-            if (filterExperiences.SelectedItem == null)
-            {
-                return;
-            }
-            switch (((FrameworkElement)filterExperiences.SelectedItem).Tag.ToString())
-            {
-                case "PROGRAMS":
-                    selectedCat.Filter(ECCategory.FilterTypes.PROGRAM);
-                    break;
-                case "OFFERS":
-                    selectedCat.Filter(ECCategory.FilterTypes.OFFER);
-                    break;
-                default:
-                    selectedCat.Filter(ECCategory.FilterTypes.NONE);
-                    break;
-
-            }
-        }
 
 		/// <summary>
 		/// Binds the detail panel to the carousel's current selection, not to the event source, so
@@ -891,6 +581,8 @@ namespace DorreVan.EC
 		/// </summary>
 		private void OnCategoryChosen(Object o, RoutedEventArgs e)
 		{
+            ShowL2Back = true;
+            ShowL3Back = false;
             ECCategory selectedCat = (ECCategory)categoriesContainer.SelectedItem;
             selectedCat.Experiences.CollectionChanged += this.Experiences_CollectionChanged;
             categoryDetail.DataContext = selectedCat;
@@ -934,33 +626,6 @@ namespace DorreVan.EC
             // Music gives "ECCategory - Music".
             SetCeementData(String.Format("{0} - {1}", selectedCat.GetType().Name, selectedCat.Title), typeof(ECCategory).Name, pairs, ActionType.click);
 		}
-
-        /// <summary>
-        /// While a category's offer list is open, changing the dot re-raises ItemChosen so the
-        /// detail panel rebinds. In offer detail, or at the carousel level, it does nothing. It
-        /// uses the carousel's SelectedItem, not the dot's.
-        /// </summary>
-        private void OnCategoryDotChanged(Object o, RoutedEventArgs e)
-        {
-            if (categoriesContainer == null)
-            {
-                return;
-            }
-            ECCategory selectedCat = (ECCategory)categoriesContainer.SelectedItem;
-            if (ecCatDotsListBox.SelectedItem == null)
-            {
-                return;
-            }
-            ECCategory dotSelectedCat = (ECCategory)ecCatDotsListBox.SelectedItem;
-
-            if (inOfferDetail)
-                return;
-            if (inChosenCategory && !inOfferDetail)
-            {
-                categoriesContainer.RaiseEvent(new RoutedEventArgs(ExperienceCenter.Controls.Carousel.ItemChosenEvent, categoriesContainer.SelectedItem));
-            }
-
-        }
 
         private void OnUnHideCategory(Object o, RoutedEventArgs e)
         {
@@ -1107,20 +772,6 @@ namespace DorreVan.EC
         }
 
 		#region Collection Routines
-		/// <summary>
-		/// Stopping and then restarting is the debounce; once collectionInitialized is set, this
-		/// only stops the timer. WatchCategories calls it with null arguments, which it never
-		/// reads.
-		/// </summary>
-		private void ShownCategories_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
-		{
-            coll_timer.Stop();
-            if (!collectionInitialized)
-            {
-                coll_timer.Start();
-                Console.WriteLine("Timer Started");
-            }
-		}
 		#endregion
 
         #region Method Goto
@@ -1179,66 +830,12 @@ namespace DorreVan.EC
         // Members
         #region setupAnimations
 
-        private bool      showl2back = false;
-        private bool     showl3back = false;
 		private InternetMonitor _inetMon;
 		private ConnectionInfo _connInfo;
 
-        /// <summary>
-        /// Set by the navigation methods: true only at the offer-list level. ShowL3Back is true
-        /// only in offer detail.
-        /// </summary>
-        public bool ShowL2Back
-        {
-            get { return showl2back; }
-            set
-            {
-                if (value != showl2back)
-                {
-                    showl2back = value;
-                }
-            }
-        }
-
-        public bool ShowL3Back
-        {
-            get { return showl3back; }
-            set
-            {
-                if (value != showl3back)
-                {
-                    showl3back = value;
-                }
-            }
-        }
 #endregion
         #region Animations for Ec 
-        private Storyboard transitionCategories;
-        private Storyboard transitionCategoryDetail;
-        private Storyboard transitionOffersList;
-        private Storyboard transitionOfferDetail;
-        private Storyboard showLoadingScreen;
-        private Storyboard hideLoadingScreen;
 
-
-        /// <summary>
-        /// FindResource throws when a key is missing, so all six storyboards must exist in the
-        /// page's resources. CurrentTimeInvalidated fires on every clock tick of the storyboard,
-        /// not just at the end, so FindOffersListScroll keeps refreshing the scrollbar while the
-        /// category detail animates in.
-        /// </summary>
-        private void setupAnimations()
-        {
-            transitionCategories = getAni("ecShowCategories");
-            transitionCategoryDetail = getAni("ecShowCategoryDetail");
-            transitionOffersList = getAni("ecShowOffersList");
-            transitionOfferDetail = getAni("ecShowOfferDetail");
-            showLoadingScreen = getAni("ecShowLoadingScreen");
-            hideLoadingScreen = getAni("ecEndLoadingScreen");
-
-            transitionCategoryDetail.CurrentTimeInvalidated += new EventHandler(transitionCategoryDetail_Completed);
-
-        }
         #endregion
         #region Animation route
 
@@ -1253,60 +850,10 @@ namespace DorreVan.EC
 
 
 
-		void transitionCategoryDetail_Completed(object sender, EventArgs e)
-		{
-			try
-			{
-				FindOffersListScroll();
-			}
-			catch
-			{
-				// no need 
-			}
-		}
         #endregion
         #region Storyboard Animation handling 
-        /// <summary>
-        /// Clone returns a modifiable copy, so starting and changing it leaves the shared resource
-        /// untouched; Begin(this) resolves target names in this page's namescope.
-        /// </summary>
-        private Storyboard getAni(string resourceName)
-        {
-            Storyboard ani = (Storyboard)this.FindResource(resourceName);
-            ani = ani.Clone() as Storyboard;
-            return ani;
-        }
         #endregion        
         #region OffersListScroll
-        /// <summary>
-        /// Expects the ListBox template to have a Border at its root holding a ScrollViewer; any
-        /// other Border child throws InvalidCastException. As a side effect it sets the thumb's
-        /// Maximum to the scrollable height and hides the custom scrollbar when that height is
-        /// zero.
-        /// </summary>
-        private ScrollViewer FindOffersListScroll()
-		{
-          if (VisualTreeHelper.GetChildrenCount(categoryOffersList) <= 0)
-          {
-            return null;
-          }
-          Border border = VisualTreeHelper.GetChild(categoryOffersList, 0) as Border;
-			if (border != null)
-			{
-				ScrollViewer sv = (ScrollViewer) border.Child;
-				if (sv != null)
-				{
-                    OFFERS_ScrollThumb.Maximum = sv.ScrollableHeight;
-                    if (sv.ScrollableHeight == 0)
-                        OFFERS_Scrollbar.Visibility = Visibility.Collapsed;
-                    else
-                        OFFERS_Scrollbar.Visibility = Visibility.Visible;
-
-			  return sv;
-				}
-			}
-			return null;
-		}
         #endregion
 		#endregion
 
@@ -1383,9 +930,5 @@ namespace DorreVan.EC
         }
 
  #endregion
-        private void BreakIt(Object sender, RoutedEventArgs e)
-        {
-            ObjectDataProvider dataProvider = (ObjectDataProvider)this.FindResource("dataProvider");
-        }
 	}
 }

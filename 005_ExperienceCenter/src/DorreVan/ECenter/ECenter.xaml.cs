@@ -10,6 +10,7 @@
  * level, and the host can step back through ActivateByParam.
  */
 using System;
+using System.Collections;
 using System.Management;
 using System.IO;
 using System.Windows.Threading;
@@ -43,11 +44,6 @@ namespace DorreVan.ECenter
 
         #region IPillar Members
 
-        void IPillar.Init()
-        {
-            Console.WriteLine("Performing IPillar.Init() Method.");
-        }
-
         void IPillar.Load()
         {
             Console.WriteLine("Performing IPillar.Load() Method.");
@@ -69,8 +65,31 @@ namespace DorreVan.ECenter
             get { return this._pillarContent.GetNodeValue("Pillar.Title"); }
         }
 
+        /// <summary>
+        /// A Hashtable deep-links: every key is cast to string, so a non-string key throws
+        /// InvalidCastException. The first CATEGORY or OFFERS key ends the method, and Hashtable
+        /// order is undefined, so at most one of them is handled. CATEGORY goes through the
+        /// GoToCategory setter; OFFERS does nothing.
+        /// </summary>
         void IPillar.ActivateByParam(object _param)
         {
+			Hashtable hashtable = _param as Hashtable;
+			if (hashtable != null)
+			{
+				foreach (string key in hashtable.Keys)
+				{
+					switch (key)
+					{
+                        case "CATEGORY":
+                            // A null value reaches the GoToCategory setter, whose ToLower call
+                            // throws NullReferenceException.
+                            GoToCategory = (string)hashtable[key];
+                            return;
+                        case "OFFERS":
+							return;
+					}
+				}
+			}
             // "L2Back" returns to the carousel and "L3Back" returns from the media view to the
             // list. Any other value does nothing, including null or a non-string that the as-cast
             // turns into null.
@@ -103,68 +122,6 @@ namespace DorreVan.ECenter
 
         #region Hibernation implementation
 
-        HibernateMode hmHibernate = HibernateMode.Off;
-        /// <summary>
-        /// The mode is a flag set. Turning it off undoes the active parts in the order UIElement,
-        /// Services, Binding; turning it on applies them in the reverse order, Binding, Services,
-        /// UIElement. Assigning the current value again is ignored. Going from one non-Off value
-        /// straight to another only applies the new value's parts, with nothing undone first.
-        /// </summary>
-        HibernateMode IHibernate.Hibernation
-        {
-            get
-            {
-                return this.hmHibernate;
-            }
-            set
-            {
-                if (this.hmHibernate == value) return;
-                if (value == HibernateMode.Off)
-                {
-                    if ((this.hmHibernate & HibernateMode.UIElement) == HibernateMode.UIElement)
-                        UnHibernateUIElementMode();
-                    if ((this.hmHibernate & HibernateMode.Services) == HibernateMode.Services)
-                        UnHibernateServicesMode();
-                    if ((this.hmHibernate & HibernateMode.Binding) == HibernateMode.Binding)
-                        UnHibernateBindingMode();
-                }
-                else
-                {
-                    if ((value & HibernateMode.Binding) == HibernateMode.Binding)
-                        HibernateBindingMode();
-                    if ((value & HibernateMode.Services) == HibernateMode.Services)
-                        HibernateServicesMode();
-                    if ((value & HibernateMode.UIElement) == HibernateMode.UIElement)
-                        HibernateUIElementMode();
-                }
-                this.hmHibernate = value;
-            }
-        }
-
-        private void HibernateBindingMode()
-        {
-        }
-
-        private void HibernateServicesMode()
-        {
-        }
-
-        private void HibernateUIElementMode()
-        {
-        }
-
-        private void UnHibernateUIElementMode()
-        {
-        }
-
-        private void UnHibernateServicesMode()
-        {
-        }
-
-        private void UnHibernateBindingMode()
-        {
-        }
-
         #endregion
 
         private  void InitPillarContent()
@@ -195,27 +152,6 @@ namespace DorreVan.ECenter
                 typeof(RoutedEventHandler), typeof(ECenter));
         }
 
-        /// <summary>
-        /// Write-only. It selects the carousel item whose Id equals the value. With several matches
-        /// the last one stays selected; with no match the selection is left as it was.
-        /// </summary>
-        public string GoToCategory
-        {
-            set
-            {
-                if (categoriesContainer.Items != null)
-                {
-                    foreach (ECCategory ecc in categoriesContainer.Items)
-                    {
-                        if (ecc.Id.Equals(value))
-                        {
-                            categoriesContainer.SelectedItem = ecc;
-                        }
-                    }
-                }
-            }
-        }
-
         public static ECenter singleton = null;
         /// <summary>
         /// Each new instance overwrites the static singleton, so it always points at the most
@@ -225,103 +161,6 @@ namespace DorreVan.ECenter
         {
             ECenter.singleton = this;
             InitPillarContent();
-        }
-
-        /// <summary>
-        /// Runs once the markup has loaded, so the named elements and storyboards exist here. It
-        /// starts the refresh timer, clones the storyboards and wires the navigation events. When
-        /// approval was already given, watching starts at once, but its one-second timer only
-        /// starts on the first change to the shown categories.
-        /// </summary>
-        protected override void OnInitialized(EventArgs e)
-        {
-            base.OnInitialized(e);
-
-            InitECDataTimer();
-            setupAnimations();
-            this.SizeChanged += new  SizeChangedEventHandler(OnSizeChanged);
-
-            this.OpenRichMedia += new RoutedEventHandler(GoOfferDetail);
-            this.OfferRemoved += new RoutedEventHandler(OnOfferRemoved);
-            categoriesContainer.ItemChosen += new RoutedEventHandler(OnCategoryChosen);
-            if (ECData.singleton.NetworkApproved)
-            {
-                WatchCategories();
-            }
-            ECLogger.Log(LogSource + " Instantiated at " + ECUtil.DateTime2String(ECUtil.Now()));
-            ECUtil.HideBoundingBox(categoriesContainer);
-        }
-
-        /// <summary>
-        /// Whenever the Page is loaded we are going to request the fetch method within ECData
-        /// </summary>
-        /// <param name="o"></param>
-        /// <param name="e"></param>
-        private void OnLoaded(object o, RoutedEventArgs e)
-        {
-            ECUtil.HideBoundingBox(categoriesContainer);
-            FocusManager.SetFocusedElement(categoriesContainer, categoriesContainer);
-            // The loading screen is shown only until the first batch of categories has settled;
-            // later loads skip it.
-            if (!collectionInitialized)
-            {
-                showLoadingScreen.Begin(this);
-            }
-            ECLogger.Log(ECLogger.Pri.RUDE, LogSource, "PageLoaded Event Popped.");
-
-            // Fetch failures are returned rather than thrown, so a load error is logged and the
-            // page stays usable.
-            Exception ex = GetSourceData();
-            if (ex != null)
-            {
-                ECLogger.Log(String.Format("Caught unexpected exception in loading page:{0}", ex.Message));
-                ECLogger.Log(ECLogger.Pri.ERROR, LogSource, ex.Message, ex);
-            }
-        }
-
-        // Basic Keyboard Navigation in the ECenter
-        private void OnPreviewKeyDown(object sender, KeyEventArgs e)
-        {
-            // Left backs out one level (media view to list, list to carousel) and rotates the
-            // carousel only at the top level. Right and Return act only at the top level. Escape
-            // backs out one level and does nothing at the top.
-            switch (e.Key)
-            {
-                case Key.Left:
-                    if (inOfferDetail)
-                    {
-                        this.GoOffers(null, null);
-                        break;
-                    }
-                    if (inChosenCategory)
-                    {
-                        this.GoCategories(null, null);
-                        break;
-                    }
-                    categoriesContainer.ScrollCounterClockwise();
-                    break;
-                case Key.Right:
-                    if (inChosenCategory || inOfferDetail) break;
-                    categoriesContainer.ScrollClockwise();
-                    break;
-                case Key.Return:
-                    if (inChosenCategory || inOfferDetail) break;
-                    // Raising ItemChosen on the carousel with its selected item runs
-                    // OnCategoryChosen, the same handler OnInitialized wires to that event.
-                    categoriesContainer.RaiseEvent(new RoutedEventArgs(Carousel.ItemChosenEvent, categoriesContainer.SelectedItem));
-                    break;
-                case Key.Escape:
-                    if (inOfferDetail)
-                    {
-                        this.GoOffers(null, null);
-                        break;
-                    }
-                    if (inChosenCategory)
-                    {
-                        this.GoCategories(null, null);
-                    }
-                    break;
-            }
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
@@ -339,42 +178,6 @@ namespace DorreVan.ECenter
                 categoryDetailBox.Height = 684.25 / (width / height);
                 OFFERS_Scrollbar.Height = 614.25 / (width / height);
             }
-        }
-
-        private void OnAgreeLaunch(Object sender, RoutedEventArgs e)
-        {
-            // Approval is recorded before watching starts. Unlike the path in OnInitialized, the
-            // collection timer is started here directly, so the loading screen can close about a
-            // second later even if no category change arrives.
-            ECData.singleton.NetworkApproved = true;
-            WatchCategories();
-            coll_timer.Start();
-        }
-
-        private void GoCategories(Object o, RoutedEventArgs e)
-        {
-            // Each flag change makes the host frame redraw its back buttons, so MainFrame must
-            // already be set by the host before any navigation. The media player is stopped so
-            // nothing keeps playing behind the carousel.
-            ShowL2Back = false;
-            ShowL3Back = false;
-            transitionCategories.Begin(this);
-            mediaPlayer.Stop();
-            inOfferDetail = false;
-            inChosenCategory = false;
-        }
-
-        /// <summary>
-        /// Steps back from the media view to the list. inChosenCategory stays true, so the keyboard
-        /// and dot handlers still treat the page as inside a category.
-        /// </summary>
-        private void GoOffers(Object o, RoutedEventArgs e)
-        {
-            ShowL2Back = true;
-            ShowL3Back = false;
-            transitionOffersList.Begin(this);
-            mediaPlayer.Stop();
-            inOfferDetail = false;
         }
 
         private void GoOfferDetail(Object o, RoutedEventArgs e)
@@ -497,48 +300,13 @@ namespace DorreVan.ECenter
             ECCategory cat = (ECCategory)categoriesContainer.SelectedItem;
             if (filterExperiences.SelectedItem == null) return;
             // Tags come from the ComboBoxItems. Any tag other than PROGRAMS or OFFERS, including
-            // BOTH, applies FilterTypes.Both.
+            // BOTH, applies FilterTypes.ALL.
             switch (((FrameworkElement)filterExperiences.SelectedItem).Tag.ToString())
             {
-                case "PROGRAMS": cat.Filter(ECCategory.FilterTypes.Program); break;
-                case "OFFERS": cat.Filter(ECCategory.FilterTypes.Offer); break;
-                default: cat.Filter(ECCategory.FilterTypes.Both); break;
+                case "PROGRAMS": cat.Filter(ECCategory.FilterTypes.PROGRAMS); break;
+                case "OFFERS": cat.Filter(ECCategory.FilterTypes.OFFERS); break;
+                default: cat.Filter(ECCategory.FilterTypes.ALL); break;
             }
-        }
-
-        /// <summary>
-        /// Runs on the carousel's ItemChosen event. Setting the category as DataContext makes the
-        /// sidebar title and the list's Experiences binding show it, and the icon comes from
-        /// converting the category Id.
-        /// </summary>
-        private void OnCategoryChosen(Object o, RoutedEventArgs e)
-        {
-            ShowL2Back = true;
-            ShowL3Back = false;
-            ECCategory cat = (ECCategory)categoriesContainer.SelectedItem;
-            cat.Experiences.CollectionChanged += new NotifyCollectionChangedEventHandler(Experiences_CollectionChanged);
-            categoryDetail.DataContext = cat;
-            ExperienceCenter.Utils.SmallIconConverter imageProvider = new ExperienceCenter.Utils.SmallIconConverter();
-            System.Windows.Media.ImageSource img = (System.Windows.Media.ImageSource)imageProvider.Convert(cat.Id, null, null, null);
-            SIDEBAR_Icon.Source = img;
-            // Reapplies the filter currently chosen in the box, so a newly opened category matches
-            // it.
-            OnFilterChange(null, null);
-            // The scroll reset is wrapped because FindOffersListScroll casts the border's child
-            // and throws if that child is not a ScrollViewer. On failure the list simply keeps its
-            // offset.
-            try
-            {
-                ScrollViewer sv = FindOffersListScroll();
-                if (sv != null)
-                {
-                    sv.ScrollToTop();
-                    this.OFFERS_ScrollThumb.Value = 0.0;
-                }
-            }
-            catch { }
-            transitionCategoryDetail.Begin(this);
-            inChosenCategory = true;
         }
 
         /// <summary>
@@ -560,86 +328,11 @@ namespace DorreVan.ECenter
             }
         }
 
-        /// <summary>
-        /// Shows the picked hidden category again through ECData and passes its Id to the
-        /// carousel's PostUnhide. Focus returns to the carousel in every case so keyboard
-        /// navigation keeps working.
-        /// </summary>
-        private void OnUnHideCategory(Object o, RoutedEventArgs e)
-        {
-            if (showHiddenCategoriesBox.SelectedItem != null)
-            {
-                ECCategory item = (ECCategory)showHiddenCategoriesBox.SelectedItem;
-                ECData.singleton.show(item.Id);
-                categoriesContainer.PostUnhide = item.Id;
-            }
-            Keyboard.Focus(categoriesContainer);
-        }
-
         #region Timer Code
-        private System.Windows.Threading.DispatcherTimer dt_fc = new System.Windows.Threading.DispatcherTimer();
         /// <summary>
         /// - this timer is to wait to see if any more events came in indicating that more categories are loading up. 
         /// </summary>
 
-        private DispatcherTimer coll_timer;
-
-        /// <summary>
-        /// One second without a category change ends the initial load. If the carousel is already
-        /// activated, it returns without marking the collection initialized, so later changes still
-        /// restart the timer. Otherwise it hides the loading screen, activates the carousel if the
-        /// carousel has initialized, and starts a one-shot timer that picks the starting selection
-        /// a second later.
-        /// </summary>
-        private void coll_timer_tick(Object sender, EventArgs e)
-        {
-            coll_timer.Stop(); // k/o the timer
-            if (categoriesContainer.IsActivated) return; // there's no point
-            collectionInitialized = true; // disable the event handler
-            hideLoadingScreen.Begin(this);
-            if (categoriesContainer.IsInitialized)
-            {
-                categoriesContainer.IsReady = true;
-                categoriesContainer.Activate();
-            }
-            rotation_timer = new DispatcherTimer();
-            rotation_timer.Interval = TimeSpan.FromSeconds(1);
-            rotation_timer.Tick += new EventHandler(rotation_timer_Tick);
-            rotation_timer.Start();
-        }
-
-        private DispatcherTimer rotation_timer;
-        /// <summary>
-        /// One-shot, since it stops after its first tick. A pending InitialCategory selects the
-        /// matching carousel item and is then cleared; if nothing matches, it stays set and the
-        /// selection is unchanged. Without one, the first item is selected.
-        /// </summary>
-        private void rotation_timer_Tick(object sender, EventArgs e)
-        {
-            if (ECData.singleton.InitialCategory != null)
-            {
-                foreach (ECCategory ecc in categoriesContainer.Items)
-                {
-                    if (ecc.Id.Equals(ECData.singleton.InitialCategory))
-                    {
-                        categoriesContainer.SelectedItem = ecc;
-                        ECData.singleton.InitialCategory = null;
-                    }
-                }
-            }
-            else
-            {
-                categoriesContainer.SelectedIndex = 0;
-            }
-            rotation_timer.Stop();
-        }
-
-        /// <summary>
-        /// Stays false until coll_timer_tick finishes the first load. While it is false, OnLoaded
-        /// shows the loading screen and each change to the shown categories restarts the one-second
-        /// timer.
-        /// </summary>
-        private bool collectionInitialized = false;
         /// <summary>
         /// Each change stops the timer and, before initialization, starts it again, so it ticks
         /// only once changes have been quiet for a full second. Example: changes at 0.0 s, 0.4 s
@@ -750,47 +443,6 @@ namespace DorreVan.ECenter
         #endregion
 
         #region private methods
-
-        /// <summary>
-        /// Obtains the data through ECData.Create and calls tick on it, skipping quietly if Create
-        /// returns null. Any exception is caught and returned instead of thrown, and callers log a
-        /// non-null result.
-        /// </summary>
-        private Exception GetSourceData()
-        {
-            try
-            {
-                ECData ecd = ECData.Create();
-                if (ecd != null)
-                {
-                    ecd.tick();
-                }
-                return null;
-            }
-            catch (Exception e)
-            {
-                return e;
-            }
-        }
-
-        /// <summary>
-        /// Hides the opt-in screen, shows the loading screen and subscribes to changes in the shown
-        /// categories. The collection timer is created with a one-second interval but not started;
-        /// the first change or OnAgreeLaunch starts it.
-        /// </summary>
-        private void WatchCategories()
-        {
-            ECData.singleton.NetworkApproved = true;
-            OptInScreen.Visibility = System.Windows.Visibility.Collapsed;
-            LoadingScreen.Visibility = System.Windows.Visibility.Visible;
-            ECData.singleton.ShownCategories.CollectionChanged += new NotifyCollectionChangedEventHandler(ShownCategories_CollectionChanged);
-
-            //see if we're in a 'collection finished' state X's y seconds ago/
-
-            coll_timer = new DispatcherTimer();
-            coll_timer.Interval = TimeSpan.FromSeconds(1);
-            coll_timer.Tick += new EventHandler(coll_timer_tick);
-        }
 
         /// <summary>
         /// Setup the animations that are interesting to be able to run

@@ -8,8 +8,9 @@
  */
 using DorreVan.Common.Utility;
 using DorreVan.Common.Utility.Logging;
-using DorreVan.EC;
-using DorreVan.EC.ECLibrary;
+using IXVEVO.DALRITO.DorreVan.Utility;
+using DorreVan.ECenter;
+using DorreVan.ECenter.ECLibrary;
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
@@ -24,7 +25,7 @@ namespace ExperienceCenter.Controls
     /// The control shows nothing itself: the caption comes from the action title, the icon from
     /// IconStyle, and all behaviour runs through OnClick.
     /// </summary>
-    public class ActionButton : Button
+    public partial class ActionButton : Button
     {
         #region Private Member
 
@@ -86,68 +87,6 @@ namespace ExperienceCenter.Controls
             set { SetValue(ActionProperty, value); }
         }
 
-        private static void ActionPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
-        {
-            var actionButton = (ActionButton)obj;
-            // The new value is used without a null check, so clearing Action makes the next line
-            // throw.
-            var ecAction = (ECAction)e.NewValue;
-
-            actionButton.Content = ecAction.Title;
-
-            // An existing Tag is kept, so a Tag set in markup wins over the kind name. Otherwise a
-            // Video action gets Tag "Video", which OnRender then uses.
-            if (actionButton.Tag == null)
-                actionButton.Tag = ecAction.Kind.ToString();
-
-            // set the style to the action button based on kind.
-            switch (actionButton.Action.Kind)
-            {
-                case ActionKind.Information:
-                    // FindResource searches up the element tree and then the application
-                    // resources, and throws if a key is missing. Kinds not listed here keep the
-                    // previous IconStyle.
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecInfoIcon");
-                    break;
-                case ActionKind.Video:
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecVideoIcon");
-                    break;
-                case ActionKind.Launch:
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecLaunchIcon");
-                    break;
-                case ActionKind.Installation:
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecCDIcon");
-                    break;
-                case ActionKind.Remove:
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecRemoveIcon");
-                    break;
-                case ActionKind.MP:
-                    // MP reuses the same icon as Remove, so the two kinds look alike.
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecRemoveIcon");
-                    break;
-                case ActionKind.Settings:
-                    actionButton.IconStyle = (Style)actionButton.FindResource("ecChangeIcon");
-                    break;
-            }
-        }
-
-        protected override void OnRender(DrawingContext drawingContext)
-        {
-            base.OnRender(drawingContext);
-
-            // When an action of kind Video has Tag "Video", including a Tag filled in
-            // automatically, the button is disabled. Any other Tag value keeps it enabled. This
-            // check runs again on every render pass.
-            if ((this.Tag != null) &&
-                (this.Tag.ToString() == "Video" && this.Action.Kind == ActionKind.Video))
-            {
-                this.IsEnabled = false;
-                return;
-            }
-
-            this.IsEnabled = true;
-        }
-
         public Style IconStyle
         {
             get { return (Style)GetValue(IconStyleProperty); }
@@ -161,27 +100,27 @@ namespace ExperienceCenter.Controls
             base.OnClick();
             switch (Action.Kind)
             {
-                case ActionKind.Information:
+                case ECAction.ActionKind.BestLink:
                     StartProcess(Action.Parameter);
                     break;
 
-                case ActionKind.Video:
+                case ECAction.ActionKind.Media:
                     // Action.Parent becomes the event source, so handlers higher in the tree
                     // receive the parent item rather than this button.
                     this.RaiseEvent(new RoutedEventArgs(ECenter.OpenRichMediaEvent, this.Action.Parent));
                     break;
 
-                case ActionKind.Launch:
+                case ECAction.ActionKind.Launch:
                     previewCommand(Action.Parameter);
                     UniversalLauncher.Instance.Launch(Action.Parameter);
                     break;
 
-                case ActionKind.Installation:
+                case ECAction.ActionKind.Install:
                     previewCommand(Action.Parameter);
                     UniversalLauncher.Instance.Launch(Action.Parameter);
                     break;
 
-                case ActionKind.Remove:
+                case ECAction.ActionKind.Remove:
                     // The preview appears before the confirmation panel, so in preview mode the
                     // user sees the command even if they later answer No.
                     previewCommand(Action.Parameter);
@@ -198,7 +137,7 @@ namespace ExperienceCenter.Controls
                     panel.ShowPanel(null);
                     break;
 
-                case ActionKind.MP:
+                case ECAction.ActionKind.None:
                     // No preview here, because this branch removes an entry instead of running a
                     // command.
                     _ecExperienceParamToDelete = Action.Parameter.ToString();
@@ -212,7 +151,7 @@ namespace ExperienceCenter.Controls
                     panel1.ShowPanel(null);
                     break;
 
-                case ActionKind.Settings:
+                case ECAction.ActionKind.Modify:
                     previewCommand(Action.Parameter);
                     UniversalLauncher.Instance.Launch(Action.Parameter);
                     break;

@@ -17,7 +17,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
-using DorreVan.EC.ECLibrary;
+using DorreVan.ECenter.ECLibrary;
 using DorreVan.Common.Utility.Logging;
 
 namespace ExperienceCenter.Controls

@@ -14,12 +14,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 
 using ExperienceCenter;
-using DorreVan.EC.ECLibrary;
+using DorreVan.ECenter.ECLibrary;
 using DorreVan.Common.Utility.Logging;
 
 namespace ExperienceCenter.Controls
 {
-	public class CarouselItem : ContentControl 
+	public partial class CarouselItem : ContentControl 
 	{
         int   _visibleIndex;
         string _placement;
@@ -146,7 +146,7 @@ namespace ExperienceCenter.Controls
             // Every content change replaces the style with the ecExplodedItem resource found from
             // the ECenter singleton, which takes precedence over the default style key set in the
             // static constructor.
-            Style = (Style)DorreVan.EC.ECenter.singleton.FindResource("ecExplodedItem");
+            Style = (Style)DorreVan.ECenter.ECenter.singleton.FindResource("ecExplodedItem");
         }
 
 		static CarouselItem()
@@ -188,59 +188,6 @@ namespace ExperienceCenter.Controls
             get { return _hideCommand; }
         }
 
-        private static void HideCommandCanExecute(Object o, CanExecuteRoutedEventArgs e)
-        {
-            ECCategory category = (ECCategory)e.Parameter;
-
-            // The parameter must be an ECCategory. Hiding is refused while fewer than two
-            // categories are shown, so this command cannot hide the last one, and it is also
-            // refused for categories flagged Unhideable.
-            if (ECData.singleton.ShownCategories.Count < 2)
-            {
-                e.CanExecute = false;
-            }
-            else
-            {
-                if (category.Unhideable)
-                {
-                    e.CanExecute = false;
-                }
-                else
-                {
-                    e.CanExecute = true;
-                }
-            }
-        }
-
-        private static void OnHideCommandExecute(Object o, ExecutedRoutedEventArgs e)
-        {
-            CarouselItem sender = (CarouselItem)o;
-            
-            if (sender == null) return;
-            // Hiding the selected category first moves the selection: one place ahead when two are
-            // shown, two places ahead otherwise, wrapping around. Example with four shown and the
-            // hidden one at index 3: 3+1+1 = 5, and 5 % 4 = 1. The category is not hidden here;
-            // its id is left in PostHide for the carousel.
-            if (sender.Carousel.SelectedItem.Equals(e.Parameter))
-            {
-                int index = ECData.singleton.ShownCategories.IndexOf((ECCategory)e.Parameter);
-                index++;
-                if (ECData.singleton.ShownCategories.Count > 2)
-                    index++;
-                index %= ECData.singleton.ShownCategories.Count;
-                sender.Carousel.SelectedIndex = index;
-                sender.Carousel.PostHide = ((ECCategory)e.Parameter).Id;
-            }
-            else
-            {
-				
-                ECCategory category = (ECCategory)e.Parameter;
-                // A category that is not selected is hidden at once in the shared data.
-                ECData.singleton.hide(category.Id);
-				
-            }
-        }
-
         static private RoutedCommand _hideCommand ;
         static private RoutedCommand _unHideCommand;
 
@@ -248,24 +195,6 @@ namespace ExperienceCenter.Controls
         {
             get { return _unHideCommand; }
         }
-
-        private static void UnHideCommandCanExecute(Object o, CanExecuteRoutedEventArgs e)
-        {
-            // Unhiding is always allowed; no count or flag is checked.
-            e.CanExecute = true;
-        }
-
-        private static void OnUnHideCommandExecute(Object o, ExecutedRoutedEventArgs e)
-        {
-            CarouselItem sender = (CarouselItem)o;
-
-            if (sender == null) return;
-            ECCategory category = (ECCategory)e.Parameter;
-            // The category is shown in the data first, and only then is its id handed to the
-            // carousel through PostUnhide.
-            ECData.singleton.show(category.Id);
-            sender.Carousel.PostUnhide = category.Id;
-		}
 
 
     }

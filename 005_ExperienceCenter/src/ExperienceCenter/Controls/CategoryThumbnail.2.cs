@@ -5,15 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using DorreVan.Common;
 using ExperienceCenter;
-using ExperienceCenter.Common;
 using IXVEVO.DALRITO.DorreVan.Utility;
-using DorreVan.Common.LogManager;
 using DorreVan.Common.Utility;
-using DorreVan.Common.UI;
 
 namespace ExperienceCenter.Controls
 {
-    public class CategoryThumbnail : Control
+    public partial class CategoryThumbnail : Control
     {
         static CategoryThumbnail()
         {
@@ -22,8 +19,6 @@ namespace ExperienceCenter.Controls
             FrameworkElement.DefaultStyleKeyProperty.OverrideMetadata(typeof(CategoryThumbnail),
                 new FrameworkPropertyMetadata(typeof(CategoryThumbnail)));
         }
-
-
     }
 
 }

@@ -8,13 +8,8 @@ using System.Windows.Ink;
 
 namespace ExperienceCenter.Controls
 {
-    public class CategoryThumbnail : Control
+    public partial class CategoryThumbnail : Control
     {
-        static CategoryThumbnail()
-        {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(CategoryThumbnail), new FrameworkPropertyMetadata(typeof(CategoryThumbnail)));
-        }
-
         public CategoryThumbnail()
         {
         }

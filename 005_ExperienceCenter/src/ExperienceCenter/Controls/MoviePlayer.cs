@@ -15,7 +15,7 @@ using DorreVan.Common.Utility.Logging;
 
 namespace ExperienceCenter.Controls
 {
-    public class MoviePlayer : ContentControl
+    public partial class MoviePlayer : ContentControl
     {
         public static readonly DependencyProperty SourceProperty;
         public static readonly DependencyProperty VolumeProperty;
@@ -91,50 +91,10 @@ namespace ExperienceCenter.Controls
             _volumeButton.Click               += new RoutedEventHandler(OnClickVolume);
         }
 
-        private void OnClickPlay(object o, RoutedEventArgs e)
-        {
-            Play();
-        }
-
-        private void OnClickPause(object o, RoutedEventArgs e)
-        {
-            Pause();
-        }
-
-        private void OnClickVolume(object o, RoutedEventArgs e)
-        {
-            // Any state other than Collapsed, including Hidden, switches to Collapsed.
-            _volumeControl.Visibility = _volumeControl.Visibility == Visibility.Collapsed ? Visibility.Visible : Visibility.Collapsed;
-        }
-
         private void OnMediaFailed(object o, ExceptionRoutedEventArgs e)
         {
             _loadingText.Text = "There was a problem loading the movie (NOT TRANSLATED).";
-            _loadingText.Text = DorreVan.EC.ECLibrary.ECDataLocalizedResources.MovieLoadProblemText;
-        }
-
-        private void OnMediaLoaded(object o, RoutedEventArgs e) {
-            Load();
-        }
-
-        private void UpdateScrubber(object o, EventArgs e)
-        {
-            // Skips ticks before the template is applied, while paused or stopped, and while the
-            // media length is still unknown, so the division below always has a real duration.
-            if (_scrubber == null || !IsPlaying)
-                return;
-
-            if (!_player.NaturalDuration.HasTimeSpan)
-                return;
-
-            double pos;
-
-            TimeSpan current = _player.Position;
-            // This is the fraction of the media played, scaled to the track width: 30 s into a 120
-            // s video gives 0.25, so a 200-pixel track gets a 50-pixel fill.
-            pos = current.TotalMilliseconds / _player.NaturalDuration.TimeSpan.TotalMilliseconds;
-            
-            _scrubberInside.Width = pos * _scrubber.ActualWidth;
+            _loadingText.Text = DorreVan.ECenter.ECLibrary.ECDataLocalizedResources.MovieLoadProblemText;
         }
 
         public void Load()

@@ -8,7 +8,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using DorreVan.EC.ECLibrary;
+using DorreVan.ECenter.ECLibrary;
 
 namespace ExperienceCenter.Controls
 {
@@ -79,7 +79,7 @@ namespace ExperienceCenter.Controls
             // alone. Any other ampersand gets amp; inserted after it, turning & into &amp;, and
             // the loop then walks over the inserted letters, none of which is an ampersand.
             // Example: a&b&amp;c becomes a&amp;b&amp;c.
-            for (int i = 0; i < URL.Length - 1; i++ )
+            for (int i = 0; i < URL.Length; i++ )
             {
                 if (URL[i] == '&')
                 {
@@ -102,7 +102,7 @@ namespace ExperienceCenter.Controls
                 }
             }
             //  after having been escaped by the XML library, this is back to the un-escaped string.
-            URL = URL.Replace("‘", "&apos;");
+            URL = URL.Replace("'", "&apos;");
             // Quotes and angle brackets are replaced after the ampersand pass, so the ampersands
             // in the new entities are never escaped a second time.
             URL = URL.Replace(@"""", "&quot;");

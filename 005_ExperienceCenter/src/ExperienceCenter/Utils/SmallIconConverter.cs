@@ -11,7 +11,7 @@ namespace ExperienceCenter.Utils
         {
             BitmapImage imageBlack = new BitmapImage();
            
-                string path = @"pack://siteOfOrigin:,,/Pillars/ECenter/Images/CategoryIcons/" + value.ToString() + "-icon.png";
+                string path = @"pack://siteoforigin:,,,/Pillars/ECenter/Images/CategoryIcons/" + value.ToString() + "-icon.png";
                 Uri resourceUri = new Uri(path); 
 
                 string FileName = System.Environment.CurrentDirectory + resourceUri.LocalPath ; 
@@ -20,11 +20,11 @@ namespace ExperienceCenter.Utils
                     return imageBlack;
                 }
 
-                resourceUri = new Uri(@"pack://siteOfOrigin:,,/Pillars/ECenter/Images/CategoryIcons/generic-icon.png");
+                resourceUri = new Uri(@"pack://siteoforigin:,,,/Pillars/ECenter/Images/CategoryIcons/generic-icon.png");
 
                 FileName = System.Environment.CurrentDirectory + resourceUri.LocalPath; 
                 if (System.IO.File.Exists(FileName) == true) {
-                    imageBlack = new BitmapImage(new Uri(@"pack://siteOfOrigin:,,/Pillars/ECenter/Images/CategoryIcons/generic-icon.png"));
+                    imageBlack = new BitmapImage(new Uri(@"pack://siteoforigin:,,,/Pillars/ECenter/Images/CategoryIcons/generic-icon.png"));
                     return imageBlack;
                 }
          
