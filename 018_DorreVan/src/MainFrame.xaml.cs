@@ -13,7 +13,8 @@ namespace DorreVan
 {
     /// <summary>
     /// The main window: a dock with a button per pillar, and the active pillar's page beside it.
-    /// The pillars that are not shown are hibernated.
+    /// A pillar is hibernated when another is shown in its place (not before it has been shown:
+    /// a pillar loads what its hibernation stops only after it has started).
     /// </summary>
     public partial class MainFrame : Window, IMainFrame
     {
@@ -37,7 +38,6 @@ namespace DorreVan
                 pillar.MainFrame = this;
                 pillar.Init();
                 pillar.Load();
-                pillar.Hibernation = HibernateMode.FullHibernateMode;
                 pillars[pillar.UID] = pillar;
                 dock.Children.Add(CreateDockButton(pillar));
                 if (activePillar == null)
