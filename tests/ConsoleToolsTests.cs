@@ -36,7 +36,6 @@ namespace DorreVan.Tests
             start.EnvironmentVariables["MONO_CONFIG"] = MonoConfig();
             start.EnvironmentVariables["LANG"] = lang;
             start.EnvironmentVariables["LC_ALL"] = lang;
-            start.EnvironmentVariables["LC_MESSAGES"] = lang;
             using (Process p = Process.Start(start))
             {
                 p.StandardInput.Close();

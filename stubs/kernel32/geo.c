@@ -1,6 +1,6 @@
 /* Stand-in for two functions of Windows' kernel32.dll that CopyLocContent (004) calls:
  * GetUserGeoID and GetGeoInfo. This is not Windows: the user's nation is taken from this
- * machine's locale, the country part of LC_ALL, else LC_MESSAGES, else LANG (es_US.UTF-8 -> US).
+ * machine's locale, the country part of LC_ALL, else LANG (es_US.UTF-8 -> US).
  * Only GEO_ISO2 is answered; every other GEOTYPE, like an unknown nation, answers 0. */
 #include <ctype.h>
 #include <stdlib.h>
@@ -11,8 +11,8 @@
 
 static const char *locale_name(void)
 {
-    const char *names[] = { "LC_ALL", "LC_MESSAGES", "LANG" };
-    for (int i = 0; i < 3; i++) {
+    const char *names[] = { "LC_ALL", "LANG" };
+    for (int i = 0; i < 2; i++) {
         const char *v = getenv(names[i]);
         if (v && *v) return v;
     }
