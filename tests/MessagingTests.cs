@@ -121,6 +121,7 @@ namespace DorreVan.Tests
                 Assert.Equal("HPSUCMD", update.ActionType);
                 Assert.Equal("BIOS update", update.Title);
                 Assert.Equal(eSeverity.eRecommended, update.Severity);
+                Assert.Equal(eBatchUpdateble.eYes, update.BatchUpdateble);
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(keyPath))
                     Assert.Equal(1, key.GetValue("SuppressNotify"));
 

@@ -47,7 +47,8 @@ namespace DorreVan.Common.Messaging.Messages
         Batchable = 1,
         /// <summary>Chosen to run in the next batch.</summary>
         Selected = 2,
-        None = Non_Batchable,
+        /// <summary>A software update: it joins the next batch unless the user leaves it out.</summary>
+        None = Selected,
         NoDuplication = Non_Batchable,
         eYes = Selected
     }
