@@ -69,21 +69,9 @@ namespace DorreVan.ECenter
         /// </summary>
         bool collectionInitialized = false;
 		/// <summary>
-		/// The set of hibernation modes currently applied; None means fully active.
+		/// The set of hibernation modes currently applied; NullHibernateMode means fully active.
 		/// </summary>
 		private HibernateMode hmHibernate = HibernateMode.NullHibernateMode;
-		
-#region EventosFacts
-
-
-        // ////////////////////////////
-        // Events
-        #region Events
-        #endregion
-        #endregion
-
-
-
 
 #region IPillar methods
 
