@@ -454,6 +454,16 @@ namespace DorreVan.PCAlerts.Windows
                     {
                         message.BatchUpdateble = eBatchUpdateble.Batchable;
                     }
+                    // The dialog lists copies read from the store: the choice is stored through
+                    // the views' own message, which the alert manager writes back.
+                    foreach (MessageCollectionView view in new MessageCollectionView[] { _alertsManager.GetCriticalMessages(), _alertsManager.GetRecommendedMessages(), _alertsManager.GetCoolMessages() })
+                    {
+                        int shown = view.IndexOf(message);
+                        if (shown >= 0)
+                        {
+                            view[shown].BatchUpdateble = message.BatchUpdateble;
+                        }
+                    }
                     
                 }
             }
