@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace DorreVan.ECenter.ECLibrary
@@ -12,52 +11,44 @@ namespace DorreVan.ECenter.ECLibrary
         private static readonly ResourceManager resourceManager =
             new ResourceManager("DorreVan.ECenter.ECLibrary.ECDataLocalizedResources", typeof(ECDataLocalizedResources).Assembly);
 
-        public static ResourceManager ResourceManager
-        {
-            get { return resourceManager; }
-        }
-
-        /// <summary>The language of the texts; null for the user's.</summary>
-        public static CultureInfo Culture { get; set; }
-
         public static string OrphanCategoryTitle
         {
-            get { return ResourceManager.GetString("OrphanCategoryTitle", Culture); }
+            get { return resourceManager.GetString("OrphanCategoryTitle"); }
         }
 
         public static string OrphanCategoryDescription
         {
-            get { return ResourceManager.GetString("OrphanCategoryDescription", Culture); }
+            get { return resourceManager.GetString("OrphanCategoryDescription"); }
         }
 
         public static string NewCategoryTitle
         {
-            get { return ResourceManager.GetString("NewCategoryTitle", Culture); }
+            get { return resourceManager.GetString("NewCategoryTitle"); }
         }
 
         public static string NewCategoryDescription
         {
-            get { return ResourceManager.GetString("NewCategoryDescription", Culture); }
+            get { return resourceManager.GetString("NewCategoryDescription"); }
         }
 
         public static string ShowHiddenCategory
         {
-            get { return ResourceManager.GetString("ShowHiddenCategory", Culture); }
+            get { return resourceManager.GetString("ShowHiddenCategory"); }
         }
 
         public static string Loading
         {
-            get { return ResourceManager.GetString("Loading", Culture); }
+            get { return resourceManager.GetString("Loading"); }
         }
 
         public static string GetConnectedFirst
         {
-            get { return ResourceManager.GetString("GetConnectedFirst", Culture); }
+            get { return resourceManager.GetString("GetConnectedFirst"); }
         }
 
         public static string MovieLoadProblemText
         {
-            get { return ResourceManager.GetString("MovieLoadProblemText", Culture); }
+            get { return resourceManager.GetString("MovieLoadProblemText"); }
         }
     }
 }

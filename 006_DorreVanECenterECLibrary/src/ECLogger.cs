@@ -10,8 +10,6 @@ namespace DorreVan.ECenter.ECLibrary
         public static class Pri
         {
             public const int ERROR = 0;
-            public const int WARNING = 1;
-            public const int INFO = 2;
             /// <summary>Detail: what the experience centre is doing.</summary>
             public const int RUDE = 3;
         }
@@ -34,13 +32,9 @@ namespace DorreVan.ECenter.ECLibrary
             {
                 ProgramLog.Error(record);
             }
-            else if (priority == Pri.RUDE)
-            {
-                ProgramLog.Debug(record);
-            }
             else
             {
-                ProgramLog.Info(record);
+                ProgramLog.Debug(record);
             }
         }
 

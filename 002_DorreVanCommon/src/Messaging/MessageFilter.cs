@@ -12,7 +12,6 @@ namespace DorreVan.Common.Messaging.Messages
     [Serializable]
     public class MessageFilter
     {
-        private readonly string name;
         private readonly Hashtable properties = new Hashtable();
         private readonly ArrayList keyNames = new ArrayList();
         private readonly List<EventType> events = new List<EventType>();
@@ -22,15 +21,10 @@ namespace DorreVan.Common.Messaging.Messages
         {
         }
 
+        /// <param name="name">What the filter is for; it is not compared.</param>
         public MessageFilter(string name)
         {
-            this.name = name;
             Store = Enum_Store.eActive;
-        }
-
-        public string Name
-        {
-            get { return name; }
         }
 
         public Enum_Store Store { get; set; }
