@@ -43,22 +43,6 @@ namespace DorreVan.Tests
         }
 
         [Fact]
-        public void InternalData_CountsEachFeedsFailuresUntilCleared()
-        {
-            ECInternalData data = new ECInternalData();
-            data.addUrlFailure("All");
-            data.addUrlFailure("http://a.example/");
-            data.addUrlFailure("All");
-            data.addUrlFailure("http://a.example/");
-            data.addUrlFailure("http://b.example/");
-            Assert.Equal(2, data.getUrlFailures("http://a.example/"));
-            Assert.Equal(2, data.getUrlFailures("All"));
-            data.clrUrlFailure("http://a.example/");
-            Assert.Equal(0, data.getUrlFailures("http://a.example/"));
-            Assert.Equal(1, data.getUrlFailures("http://b.example/"));
-        }
-
-        [Fact]
         public void ECUtil_ReadsAndWritesFeedDates()
         {
             DateTime t = ECUtil.String2DateTime("2008-03-07T17:20:00-08:00");

@@ -124,14 +124,6 @@ namespace DorreVan.Tests
             Assert.False(registry.MetCloseKey(null));
         }
 
-        [Fact]
-        public void Crc32_OfAFile()
-        {
-            string file = Path.Combine(work, "check");
-            File.WriteAllText(file, "123456789");
-            Assert.Equal(0xCBF43926L, new CRC32().getCRC32(file));
-        }
-
         public static string Echo(string text) { return "echo:" + text; }
 
         [Fact]

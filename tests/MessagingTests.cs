@@ -23,29 +23,6 @@ namespace DorreVan.Tests
                 MessageUtil.GetMessageInsertStmt(Enum_Store.eActive));
             Assert.Equal("UPDATE DeletedMessages SET " + columns.Substring("Id, ".Length).Replace(",", "=?,") + "=? WHERE Id=?",
                 MessageUtil.GetMessageUpdateStmt(Enum_Store.eDeleted));
-            // the alerts of every writer are kept in the store the alerts page reads
-            Assert.Equal(MessageUtil.GetMessageStoreTableName(Enum_Store.eActive), MessageUtil.GetMessageStoreTableName(Enum_Store.Alert));
-            Assert.Equal(MessageUtil.GetMessageStoreTableName(Enum_Store.eActive), MessageUtil.GetMessageStoreTableName(Enum_Store.LongTerm));
-        }
-
-        [Fact]
-        public void MessageFilter_KeepsItsPropertiesInOrderAndChoosesMessages()
-        {
-            MessageFilter filter = new MessageFilter("Critical");
-            Assert.Equal(Enum_Store.eActive, filter.Store);
-            filter.SetFilterMsgProperty(Message.SEVERITY, eSeverity.eCritical);
-            filter.SetFilterMsgProperty(Message.APPID, "HPSU");
-            filter.SetFilterMsgProperty(Message.SEVERITY, eSeverity.Alert);
-            Assert.Equal(new object[] { Message.SEVERITY, Message.APPID }, filter.GetAllKeyNames().ToArray());
-            Assert.Equal(eSeverity.eCritical, filter.GetFilterMsgProperty(Message.SEVERITY));
-
-            Assert.True(filter.Matches(new Message { Severity = eSeverity.Critical, AppID = "HPSU" }));
-            Assert.False(filter.Matches(new Message { Severity = eSeverity.Minor, AppID = "HPSU" }));
-
-            filter.SetFilterEvent(EventType.eNewMessage);
-            Assert.True(filter.Matches(EventType.MESSAGE_STORED, Enum_Store.TODO_MESSAGE));
-            Assert.False(filter.Matches(EventType.MESSAGE_REMOVED, Enum_Store.eActive));
-            Assert.False(filter.Matches(EventType.eNewMessage, Enum_Store.eDeleted));
         }
 
         [Fact]

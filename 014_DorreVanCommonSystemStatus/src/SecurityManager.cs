@@ -40,9 +40,8 @@ namespace DorreVan.Common.SystemStatus {
             // app.config
             try
             {
-                // GetActionHandler can either return null or throw ActionHandlerNotRegistered for
-                // a missing type, so both paths register the same default; a handler already
-                // configured is left in place.
+                // GetActionHandler throws ActionHandlerNotRegistered for a missing type, and the
+                // catch registers the default; a handler already configured is left in place.
                 if (null == ActionManager.GetActionHandler(SymantecActionHandler.ACTION_TYPE))
                 {
                     ActionManager.RegisterActionHandler(SymantecActionHandler.ACTION_TYPE, new SymantecActionHandler());
