@@ -1,6 +1,7 @@
 -- The message store's schema (Jet SQL), one table per store (MessageUtil.GetMessageStoreTableName),
--- one column per Message property (Message.getPropertyNames). The installer runs it against a new,
--- empty Messages.mdb and lays that file beside DorreVan.exe; the server copies it to dbPath.
+-- one column per Message property (Message.getPropertyNames). It is shipped beside DorreVan.exe: when
+-- dbPath holds no database and no Messages.mdb can be copied there, the server creates one and runs it.
+-- DeletedMessages keeps an alert each time it is deleted, so its Id is not unique.
 CREATE TABLE ToDoMessages (
     Id TEXT(255) PRIMARY KEY,
     AppID TEXT(255),
@@ -22,7 +23,7 @@ CREATE TABLE ToDoMessages (
     AlertFrequency INTEGER
 );
 CREATE TABLE DeletedMessages (
-    Id TEXT(255) PRIMARY KEY,
+    Id TEXT(255),
     AppID TEXT(255),
     AppMsgID TEXT(255),
     Title TEXT(255),

@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 
 #endregion End Of Using Directives
@@ -153,8 +154,37 @@ namespace DorreVan.Common.Messaging.Server
         private bool checkDataBaseExistence(String dbPath)
         {
             FileInfo dbFile = new FileInfo(Environment.ExpandEnvironmentVariables(dbPath));
-            if (!(dbFile.Exists) && !copyNewDataBase(dbPath))
+            if (!(dbFile.Exists) && !copyNewDataBase(dbPath) && !createDataBase())
                 return false;
+            return true;
+        }
+
+        // Makes an empty database with the provider's catalog (ADOX) and runs the statements of
+        // MessageStore.sql, shipped beside the program, in it.
+        private bool createDataBase()
+        {
+            try
+            {
+                Type catalogType = Type.GetTypeFromProgID("ADOX.Catalog", true);
+                object catalog = Activator.CreateInstance(catalogType);
+                object connection = catalogType.InvokeMember("Create", BindingFlags.InvokeMethod, null, catalog, new object[] { m_DataBase });
+                connection.GetType().InvokeMember("Close", BindingFlags.InvokeMethod, null, connection, null);
+
+                String schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MessageStore.sql"));
+                using (OleDbConnection connectionEx = new OleDbConnection(m_DataBase))
+                {
+                    connectionEx.Open();
+                    foreach (String statement in Regex.Replace(schema, "--.*", "").Split(';'))
+                    {
+                        if (statement.Trim().Length > 0)
+                            new OleDbCommand(statement, connectionEx).ExecuteNonQuery();
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
             return true;
         }
 
@@ -1032,7 +1062,7 @@ namespace DorreVan.Common.Messaging.Server
         private void DeleteExpiredMessages(String ClientId)
         {
             String query = "SELECT * FROM ToDoMessages" +
-                                        " WHERE (((" + Message.EXPIRESON + ") <= #" + DateTime.Now.ToString() + "#))";
+                                        " WHERE (((" + Message.EXPIRESON + ") <= #" + DateTime.Now.ToString(CultureInfo.CreateSpecificCulture("en-US").DateTimeFormat) + "#))";
 
             try
             {

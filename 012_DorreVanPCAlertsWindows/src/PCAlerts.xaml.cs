@@ -254,7 +254,7 @@ namespace DorreVan.PCAlerts.Windows
                     {
                         if (_hcc2Focused)
                         {
-                            this.slinkyCriticalAlertsListBox.SelectedIndex = 0;
+                            this.slinkyRecommendedAlertsListBox.SelectedIndex = 0;
                             return;
                         }
                         if (this.slinkyRecommendedAlertsListBox.Items.Count==0)
@@ -271,7 +271,7 @@ namespace DorreVan.PCAlerts.Windows
                     {
                         if (_hcc3Focused)
                         {
-                            this.slinkyCriticalAlertsListBox.SelectedIndex =0;
+                            this.slinkyCoolOffersListBox.SelectedIndex =0;
                             return;
                         }
                         if (this.slinkyCoolOffersListBox.Items.Count == 0)

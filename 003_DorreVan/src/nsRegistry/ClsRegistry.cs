@@ -102,10 +102,7 @@ namespace nsRegistry
 
                 // Create a new Registry key using that handle
                 SafeHandle safeRegHandle = CreateSafeHandleFromCOMRegKey(regSubKeyHandle);
-                RegistryKey res = (RegistryKey)Activator.CreateInstance(
-                    typeof(Microsoft.Win32.RegistryKey),
-                    BindingFlags.Instance | BindingFlags.NonPublic, null,
-                    new object[] { safeRegHandle, true }, null);
+                RegistryKey res = RegistryKey.FromHandle((Microsoft.Win32.SafeHandles.SafeRegistryHandle)safeRegHandle);
                 return res;
             }
             catch
@@ -148,7 +145,7 @@ namespace nsRegistry
             SafeHandle shTargetHandle =
                 (SafeHandle)Activator.CreateInstance(
                     tSafeRegistryHandle,
-                    BindingFlags.NonPublic | BindingFlags.Instance,
+                    BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
                     null,
                     new object[] { handle, true }, null);
             return shTargetHandle;

@@ -121,6 +121,13 @@ namespace DorreVan.Common.Utility
             {
                 callback(AdvisorMessageBoxResult);
             }
+
+            // one panel serves every caller: what this one set goes with its message
+            ItemsSource = null;
+            ItemTemplate = null;
+            MessageDetail = string.Empty;
+            HelpLink = null;
+            strIsPII = null;
         }
 
         /// <summary>Takes <paramref name="result"/> as the answer and closes the panel.</summary>
