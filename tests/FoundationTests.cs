@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using DorreVan.Common.ActionHandler;
@@ -59,6 +60,25 @@ namespace DorreVan.Tests
             Assert.Contains("no-such-program", UniversalLauncher.ExitInfo);
             Assert.Throws<ArgumentNullException>(() => UniversalLauncher.Instance.Launch(null));
             Assert.Equal(8002, UniversalLauncher.ExitCode);
+        }
+
+        [Fact]
+        public void UniversalLauncher_StartsAnUnquotedPathWithSpacesAndWaitsNoMoreAfterAFailedWait()
+        {
+            // a program action of the experience centre: one command line, as ActionButton launches it
+            string tool = Path.Combine(work, "Program Files", "Tool", "tool");
+            Directory.CreateDirectory(Path.GetDirectoryName(tool));
+            File.WriteAllText(tool, "#!/bin/sh\ntouch \"$2\"\n");
+            Process.Start("chmod", "+x \"" + tool + "\"").WaitForExit();
+            string made = Path.Combine(work, "made");
+            UniversalLauncher.Instance.Launch(tool + " /S " + made);
+            WaitFor(made);
+
+            Assert.Throws<InvalidOperationException>(() =>
+                UniversalLauncher.Instance.Launch(new[] { Path.Combine(work, "HPWUCli.exe"), "/popup" }, true, -1));
+            Stopwatch watch = Stopwatch.StartNew();
+            UniversalLauncher.Instance.Launch("sleep 2");
+            Assert.True(watch.ElapsedMilliseconds < 1500, watch.ElapsedMilliseconds + " ms");
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 
 namespace IXVEVO.DALRITO.DorreVan.Utility
 {
@@ -22,7 +23,8 @@ namespace IXVEVO.DALRITO.DorreVan.Utility
 
             start.FileName = Environment.ExpandEnvironmentVariables(start.FileName);
             start.Arguments = Environment.ExpandEnvironmentVariables(start.Arguments);
-            start.UseShellExecute = false;
+            // through the shell: documents and shortcuts open, and programs may ask for elevation
+            start.UseShellExecute = true;
 
             Process process = null;
             try
@@ -76,13 +78,29 @@ namespace IXVEVO.DALRITO.DorreVan.Utility
 
             // "program with spaces" args, or program args
             commandLine = commandLine.Trim();
-            int end = commandLine.StartsWith("\"") ? commandLine.IndexOf('"', 1) : commandLine.IndexOf(' ');
+            int end = commandLine.StartsWith("\"") ? commandLine.IndexOf('"', 1) : UnquotedProgramEnd(commandLine);
             if (end < 0)
             {
                 return new ProcessStartInfo(commandLine.Trim('"'), string.Empty);
             }
             string program = commandLine.Substring(0, end).Trim('"');
             return new ProcessStartInfo(program, commandLine.Substring(end + 1).Trim());
+        }
+
+        /// <summary>
+        /// Where the program of an unquoted command line ends: at the first space before which the
+        /// line names an existing file, -1 when the whole line does, else at its first space.
+        /// </summary>
+        private static int UnquotedProgramEnd(string commandLine)
+        {
+            for (int end = commandLine.IndexOf(' '); end >= 0; end = commandLine.IndexOf(' ', end + 1))
+            {
+                if (File.Exists(Environment.ExpandEnvironmentVariables(commandLine.Substring(0, end))))
+                {
+                    return end;
+                }
+            }
+            return File.Exists(Environment.ExpandEnvironmentVariables(commandLine)) ? -1 : commandLine.IndexOf(' ');
         }
 
         private static void Fail(int exitCode, string exitInfo, Exception inner)

@@ -4,7 +4,7 @@
  * message in front of the existing exit info, and throw. Otherwise they clear the exit code and
  * info and pass the command data by reference to a new ULWorkflowManager. The three-argument
  * overload also stores its wait flag and time limit in static fields while the workflow runs, then
- * sets them back to false and -1. All of this state is static, so every caller shares the same
+ * sets them back to false and -1, also when the workflow fails. All of this state is static, so every caller shares the same
  * exit status and wait settings.
  */
 using System;
@@ -128,14 +128,19 @@ namespace IXVEVO.DALRITO.DorreVan.Utility
                 // false, 5000) stores -1.
                 UniversalLauncher.timeToWait = waitForExit ? timeToWait : -1;
 
-                ULWorkflowManager workflowMgr = new ULWorkflowManager();
-                workflowMgr.ExecuteWorkflow(ref commandData);
-
-                // Reset to default, don't waitForExit
-                UniversalLauncher.waitForExit = false;
-                // Restores the starting defaults, so a later one-argument launch sees no wait
-                // setting.
-                UniversalLauncher.timeToWait = -1;
+                try
+                {
+                    ULWorkflowManager workflowMgr = new ULWorkflowManager();
+                    workflowMgr.ExecuteWorkflow(ref commandData);
+                }
+                finally
+                {
+                    // Reset to default, don't waitForExit
+                    UniversalLauncher.waitForExit = false;
+                    // Restores the starting defaults, so a later one-argument launch sees no wait
+                    // setting, whether or not this one succeeded.
+                    UniversalLauncher.timeToWait = -1;
+                }
             }
             else
             {

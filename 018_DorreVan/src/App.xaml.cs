@@ -1,8 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Threading;
 using DorreVan.Common.Ceement.CeeWriter;
 using DorreVan.Common.Interfaces;
+using DorreVan.Common.Utility.Logging;
 
 namespace DorreVan
 {
@@ -17,6 +19,7 @@ namespace DorreVan
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            DispatcherUnhandledException += OnUnhandledException;
             Properties["viewmode"] = AppViewMode.STANDARD.ToString();
             ceeWriter = new AdvisorCeeWriter();
 
@@ -24,6 +27,12 @@ namespace DorreVan
             MainWindow = frame;
             frame.Show();
             frame.AddPillars(CreatePillars());
+        }
+
+        /// <summary>What a page's event handler lets out is logged; the program goes on unless the policy rethrows it.</summary>
+        private void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            e.Handled = !Log.HandleException(e.Exception, GetType());
         }
 
         /// <summary>The pillars, in the order of their dock buttons; the first is shown at start.</summary>
