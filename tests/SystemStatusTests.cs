@@ -1,8 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
 using DorreVan.Common.SystemStatus;
+using Microsoft.Win32;
 using Xunit;
 
 namespace DorreVan.Tests
@@ -41,6 +45,87 @@ namespace DorreVan.Tests
             ObservableCollection<DiskInformation> top = monitor.MonitorTopDevices(2);
             Assert.Equal(Math.Min(2, drives.Count), top.Count);
             Assert.Same(root, top[0]);
+        }
+
+        static void Setting(string settings, string name, object value)
+        {
+            object config = typeof(StorageMonitor).Assembly.GetType("DorreVan.Common.SystemStatus.Properties." + settings).GetProperty("Default").GetValue(null);
+            config.GetType().GetProperty(name).SetValue(config, value);
+        }
+
+        static void WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void StorageMonitor_KeepsOneTopListThatFollowsTheDrives()
+        {
+            Setting("StorageMonitorConfig", "UpdateFrequency", 100);
+            StorageMonitor monitor = new StorageMonitor();
+            ObservableCollection<DiskInformation> drives = monitor.MonitorStorage();
+            ObservableCollection<DiskInformation> top = monitor.MonitorTopDevices(1);
+            Assert.Same(top, monitor.MonitorTopDevices(1));
+            DiskInformation root = top[0];
+
+            // the system drive is gone from the list; the next reading of the machine finds it again
+            drives.Remove(root);
+            DispatcherFrame frame = new DispatcherFrame();
+            top.CollectionChanged += delegate { frame.Continue = false; };
+            DispatcherTimer timeout = new DispatcherTimer { Interval = TimeSpan.FromSeconds(5) };
+            timeout.Tick += delegate { frame.Continue = false; };
+            timeout.Start();
+            Dispatcher.PushFrame(frame);
+            timeout.Stop();
+
+            DiskInformation found = Assert.Single(drives, d => d.SystemDrive);
+            Assert.NotSame(root, found);
+            Assert.Same(found, Assert.Single(top));
+        }
+
+        // The monitors' content (007 Content) needs PresentationCore to load, which Mono lacks: these
+        // two follow the monitors up to the content they choose.
+        [Fact]
+        public void InternetMonitor_TakesTheMachinesPrimaryInterface()
+        {
+            InternetMonitor monitor = new InternetMonitor();
+            ConnectionInfo connection = monitor.GetMonitoredPrimaryConnection();
+            // as the internet tile and the experience centre attach them
+            connection.PerformanceMetrics = InternetMonitor.MonitorSpeed(connection);
+            bool connected = InternetMonitor.GetPrimaryInterface() != null;
+            WaitUntil(() => connection.Connected == connected);
+            Thread.Sleep(500);
+            Assert.Equal(connected, connection.Connected);
+            monitor.SetMode(MonitoringMode.Off);
+        }
+
+        [Fact]
+        public void BackupManager_RunsTheBackupItHandsToItsContent()
+        {
+            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupProgram.exe");
+            Process.Start("chmod", "+x \"" + program + "\"").WaitForExit();
+            try
+            {
+                Process.Start(program, "/install").WaitForExit();
+                Process.Start(program, "/configure").WaitForExit();
+                Setting("BackupMonitorConfig", "RefreshDelay", 200L);
+                BackupManager manager = new BackupManager();
+                BackupStatus status = manager.MonitorBackupSystem();
+                WaitUntil(() => status.ReadyToBind);
+                // configured, and no backup yet: NotSet
+                Assert.True(status.Configured);
+                Assert.Equal(DateTime.MinValue, status.LastBackupDate);
+
+                status.RunBackup.Execute(null);
+                WaitUntil(() => status.LastBackupDate != DateTime.MinValue);
+                Assert.Equal(status.LastBackupDate, status.LastSuccessfulBackup);
+                manager.SetMode(MonitoringMode.Off);
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(BackupManager.BackupStateKey, false);
+            }
         }
     }
 }

@@ -44,7 +44,10 @@ namespace DorreVan.Common.SystemStatus
             return status;
         }
 
-        /// <summary>The content for the backup's state: NoSolution, NotSet, Unknown, Failed or OK.</summary>
+        /// <summary>
+        /// The content for the backup's state: NoSolution, NotSet (not configured, or no backup yet),
+        /// Unknown, Failed or OK. While there is a backup program, the block's action runs a backup.
+        /// </summary>
         public ContentCategory GetAssociatedContent()
         {
             if (content == null)
@@ -53,11 +56,16 @@ namespace DorreVan.Common.SystemStatus
             }
             string state;
             if (status.RunBackup == null) state = "NoSolution";
-            else if (!status.Configured) state = "NotSet";
+            else if (!status.Configured || status.LastBackupDate == DateTime.MinValue) state = "NotSet";
             else if (status.ConfiguredExternally) state = "Unknown";
             else if (status.LastBackupDate != status.LastSuccessfulBackup && !status.BackupInProgress) state = "Failed";
             else state = "OK";
-            return content.GetCategory(state);
+            ContentCategory category = content.GetCategory(state);
+            if (status.RunBackup != null)
+            {
+                category.Items[0].Actions[0].Action = status.RunBackup;
+            }
+            return category;
         }
 
         public void SetMode(MonitoringMode newMode)

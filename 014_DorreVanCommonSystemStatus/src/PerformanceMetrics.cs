@@ -493,7 +493,7 @@ namespace DorreVan.Common.SystemStatus
             }
             internal set
             {
-                if (m_net == null)
+                if (value == null)
                 {
                     NetworkState = NetworkState.NOT_CONNECTED;
                 }

@@ -18,14 +18,13 @@ namespace DorreVan.Common.SystemStatus
     {
         private readonly StorageMonitorConfig config = StorageMonitorConfig.Default;
         private readonly ObservableCollection<DiskInformation> drives = new ObservableCollection<DiskInformation>();
+        private readonly ObservableCollection<DiskInformation> top = new ObservableCollection<DiskInformation>();
+        private int topCount;
         private readonly DispatcherTimer timer;
         private MonitoringMode mode;
         private bool readyToBind;
 
         public event PropertyChangedEventHandler PropertyChanged;
-
-        /// <summary>A drive came, or its space status changed.</summary>
-        public event EventHandler<StorageChangedEventArgs> StorageChanged;
 
         public StorageMonitor()
         {
@@ -62,16 +61,15 @@ namespace DorreVan.Common.SystemStatus
             return drives;
         }
 
-        /// <summary>The <paramref name="count"/> drives to show first: the system drive, the user's drive, then the others in order.</summary>
+        /// <summary>
+        /// The <paramref name="count"/> drives to show first: the system drive, the user's drive, then
+        /// the others in order. One list, kept up to date with the drives.
+        /// </summary>
         public ObservableCollection<DiskInformation> MonitorTopDevices(int count)
         {
-            List<DiskInformation> ordered = new List<DiskInformation>(MonitorStorage());
-            ordered.Sort((a, b) => Rank(a) != Rank(b) ? Rank(a).CompareTo(Rank(b)) : ordered.IndexOf(a).CompareTo(ordered.IndexOf(b)));
-            ObservableCollection<DiskInformation> top = new ObservableCollection<DiskInformation>();
-            for (int i = 0; i < ordered.Count && i < count; i++)
-            {
-                top.Add(ordered[i]);
-            }
+            MonitorStorage();
+            topCount = count;
+            RefreshTop();
             return top;
         }
 
@@ -91,6 +89,28 @@ namespace DorreVan.Common.SystemStatus
             return drive.SystemDrive ? 0 : (drive.UserDrive ? 1 : 2);
         }
 
+        private void RefreshTop()
+        {
+            List<DiskInformation> ordered = new List<DiskInformation>(drives);
+            ordered.Sort((a, b) => Rank(a) != Rank(b) ? Rank(a).CompareTo(Rank(b)) : drives.IndexOf(a).CompareTo(drives.IndexOf(b)));
+            int count = Math.Min(topCount, ordered.Count);
+            for (int i = 0; i < count; i++)
+            {
+                if (i == top.Count)
+                {
+                    top.Add(ordered[i]);
+                }
+                else if (top[i] != ordered[i])
+                {
+                    top[i] = ordered[i];
+                }
+            }
+            while (top.Count > count)
+            {
+                top.RemoveAt(top.Count - 1);
+            }
+        }
+
         private void Refresh()
         {
             string userFolder = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
@@ -107,7 +127,6 @@ namespace DorreVan.Common.SystemStatus
                 {
                     drive = new DiskInformation { Name = driveInfo.Name };
                 }
-                SpaceStatus before = drive.SpaceAvailability;
 
                 drive.Type = driveInfo.DriveType;
                 drive.SystemDrive = string.Equals(driveInfo.Name, systemRoot, StringComparison.OrdinalIgnoreCase);
@@ -132,14 +151,6 @@ namespace DorreVan.Common.SystemStatus
                 {
                     drives.Add(drive);
                 }
-                if (added || before != drive.SpaceAvailability)
-                {
-                    EventHandler<StorageChangedEventArgs> handler = StorageChanged;
-                    if (handler != null)
-                    {
-                        handler(this, new StorageChangedEventArgs(drive));
-                    }
-                }
             }
 
             for (int i = drives.Count - 1; i >= 0; i--)
@@ -149,6 +160,7 @@ namespace DorreVan.Common.SystemStatus
                     drives.RemoveAt(i);
                 }
             }
+            RefreshTop();
         }
 
         /// <summary>The space status of a drive of <paramref name="capacity"/> bytes with <paramref name="freeSpace"/> free.</summary>

@@ -40,7 +40,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE")]
         public string PIIparentpath {
             get {
                 return ((string)(this["PIIparentpath"]));
@@ -52,7 +52,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("MellaDor\\DorreVan\\Warranty")]
         public string PIIkeyname {
             get {
                 return ((string)(this["PIIkeyname"]));
@@ -64,7 +64,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath {
             get {
                 return ((string)(this["PIIfullpath"]));
@@ -76,7 +76,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath2 {
             get {
                 return ((string)(this["PIIfullpath2"]));
@@ -87,7 +87,7 @@ namespace DorreVan.PCHealthSecurity.Windows {
         }
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE")]
         [global::System.Configuration.UserScopedSettingAttribute()]
         public string PIIparentpath2 {
             get {

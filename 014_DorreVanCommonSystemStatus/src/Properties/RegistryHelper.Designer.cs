@@ -181,7 +181,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE")]
         public string PIIparentpath {
             get {
                 return ((string)(this["PIIparentpath"]));
@@ -193,7 +193,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("MellaDor\\DorreVan\\Warranty")]
         public string PIIkeyname {
             get {
                 return ((string)(this["PIIkeyname"]));
@@ -217,7 +217,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath {
             get {
                 return ((string)(this["PIIfullpath"]));
@@ -229,7 +229,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan\\Warranty")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE\\MellaDor\\DorreVan\\Warranty")]
         public string PIIfullpath2 {
             get {
                 return ((string)(this["PIIfullpath2"]));
@@ -241,7 +241,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_LOCAL_MACHINE\\SOFTWARE\\Wow6432Node\\MellaDor\\DorreVan")]
+        [global::System.Configuration.DefaultSettingValueAttribute("HKEY_CURRENT_USER\\SOFTWARE")]
         public string PIIparentpath2 {
             get {
                 return ((string)(this["PIIparentpath2"]));
