@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Microsoft.Win32;
 using Xunit;
 
 namespace DorreVan.Tests
@@ -45,13 +46,15 @@ namespace DorreVan.Tests
             }
         }
 
+        // the language folders lie in the business unit's folder, LangRes_CPC unless the registry names another
         string SourceTree(params string[] folders)
         {
             string root = Path.Combine(work, "LangRes");
             foreach (string folder in folders)
             {
-                Directory.CreateDirectory(Path.Combine(root, folder, "sub"));
-                File.WriteAllText(Path.Combine(root, folder, "sub", "from.txt"), folder);
+                string unit = folder.StartsWith("LangRes_") ? "" : "LangRes_CPC";
+                Directory.CreateDirectory(Path.Combine(root, unit, folder, "sub"));
+                File.WriteAllText(Path.Combine(root, unit, folder, "sub", "from.txt"), folder);
             }
             return root;
         }
@@ -79,6 +82,27 @@ namespace DorreVan.Tests
 
             File.WriteAllText(dest, "a file where the folder should go");
             Assert.Equal(2, RunMono(work, Bin("CopyLocContent.exe"), "\"" + SourceTree("en_us") + "\" \"" + dest + "\"", "fr_FR.UTF-8", out output));
+        }
+
+        [Fact]
+        public void CopyLocContent_TakesTheBusinessUnitFromTheRegistry()
+        {
+            const string systemProperties = @"Software\Velvito-Calmelix\System Properties";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(systemProperties))
+                key.SetValue("GBU", "BNB");
+            try
+            {
+                string root = SourceTree("en_us", Path.Combine("LangRes_BNB", "en_us"));
+                string dest = Path.Combine(work, "dest");
+                string output;
+                Assert.Equal(0, RunMono(work, Bin("CopyLocContent.exe"), "\"" + root + "\" \"" + dest + "\"", "en_US.UTF-8", out output));
+                Assert.Equal(Path.Combine("LangRes_BNB", "en_us"), File.ReadAllText(Path.Combine(dest, "sub", "from.txt")));
+            }
+            finally
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(systemProperties, true))
+                    key.DeleteValue("GBU");
+            }
         }
 
         [Fact]

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using AES_MHT_Parser;
 using DorreVan.Common.ActionHandler;
 using DorreVan.Common.Content;
 using DorreVan.Common.Interfaces;
@@ -81,6 +84,24 @@ namespace DorreVan.Tests
             Assert.True(watch.ElapsedMilliseconds < 1500, watch.ElapsedMilliseconds + " ms");
         }
 
+        class SlowAction : ActionHandlerBase
+        {
+            public volatile bool Ran;
+            public override void Execute(object parameter) { Thread.Sleep(300); Ran = true; }
+            public override string ActionType { get { return "slow"; } }
+        }
+
+        [Fact]
+        public void ActionHandler_AnswersAnAsynchronousActionOnceItHasRun()
+        {
+            SlowAction action = new SlowAction();
+            bool ranFirst = false;
+            ManualResetEvent answered = new ManualResetEvent(false);
+            ((IActionHandler)action).ExecuteAsync("go", done => { ranFirst = action.Ran; answered.Set(); });
+            Assert.True(answered.WaitOne(5000));
+            Assert.True(ranFirst);
+        }
+
         [Fact]
         public void ActionManager_ThrowsForAnUnknownActionType()
         {
@@ -99,15 +120,15 @@ namespace DorreVan.Tests
             return xml + "</hpswc:ConditionParam></hpswc:Condition>";
         }
 
-        static bool Evaluate(string expression)
+        static bool Evaluate(string expression, string classConditions = "")
         {
             string xml = "<Feed xmlns:hpswc=\"" + Swc + "\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><hpswc:Conditions>"
-                + expression + "</hpswc:Conditions></Feed>";
+                + expression + "</hpswc:Conditions><ClassConditions>" + classConditions + "</ClassConditions></Feed>";
             return new ConditionsProcessor().Evaluate(xml, ConditionsProcessor.ConditionsTypeEnum.HPEC);
         }
 
         [Fact]
-        public void ConditionsProcessor_EvaluatesRegistryConditions()
+        public void ConditionsProcessor_EvaluatesAFeedsConditions()
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(testKey))
                 key.SetValue("Flavour", "mint");
@@ -121,6 +142,16 @@ namespace DorreVan.Tests
                 + Condition("RegDataExist", "True", fullKey, "Flavour", "lemon") + "</hpswc:And>"));
             Assert.True(Evaluate("<hpswc:Or Invert=\"yes\">" + Condition("RegNameExist", "True", fullKey, "Colour")
                 + Condition("RegKeyExist", "False", fullKey) + "</hpswc:Or>"));
+
+            // a condition the feed defines itself, without an assembly file: its class is found by name
+            string present = Path.Combine(work, "present.txt");
+            File.WriteAllText(present, "x");
+            string ownCondition = "<ClassCondition ConditionKey=\"Present\"><hpswc:ConditionParam><hpswc:anyType xmlns:xs=\"" + Swc
+                + "\" xsi:type=\"xs:string\">" + present + "</hpswc:anyType></hpswc:ConditionParam>"
+                + "<ClassName>System.IO.File</ClassName><MethodName>Exists</MethodName><IsStaticMethod>true</IsStaticMethod></ClassCondition>";
+            Assert.True(Evaluate("<hpswc:Condition Name=\"Present\" Result=\"True\" />", ownCondition));
+            // MSWC statements join their conditions with And: none at all holds
+            Assert.True(new ConditionsProcessor().Evaluate("<conditions />", ConditionsProcessor.ConditionsTypeEnum.MSWC));
         }
 
         [Fact]
@@ -142,6 +173,22 @@ namespace DorreVan.Tests
             Assert.Equal("EndDate", values.Rows[0]["RegKey"]);
             Assert.Equal("2027-01-31", values.Rows[0]["RegValue"]);
             Assert.False(registry.MetCloseKey(null));
+        }
+
+        [Fact]
+        public void AesParser_ReadsEachLookupOfOneParser()
+        {
+            Func<DataTable, string, object> value = (table, key) => table.Select("Key = '" + key + "'").Single()["Value"];
+            ClsAES_MHT_Parser parser = new ClsAES_MHT_Parser();
+            string page = Path.Combine(work, "aes.mht");
+            File.WriteAllLines(page, new[] { "End Date", "", "<TD>2027-01-31</TD>" });
+            Assert.Equal("2027-01-31", value(parser.metReadHTML(page), "End Date"));
+
+            // the next lookup's deliverables run over two lines, broken with an upper-case tag
+            File.WriteAllLines(page, new[] { "End Date", "", "<TD>2028-06-30</TD>", "Deliverables", "", "<TD>Next business day <BR>=", " onsite</TD>" });
+            DataTable second = parser.metReadHTML(page);
+            Assert.Equal("2028-06-30", value(second, "End Date"));
+            Assert.Equal("Next business day onsite", value(second, "Deliverables"));
         }
 
         public static string Echo(string text) { return "echo:" + text; }

@@ -18,13 +18,14 @@ namespace DorreVan.Common.Ceement.CeeWriter
             int maxWaitTimeInMilliSec = 2000;
             try {                
                 // Asks the uploader with "<appName> isenabled" and waits at most 2000 ms.
-                Process proc = Process.Start(Environment.ExpandEnvironmentVariables(m_cfg.CeeAppPath), appName + " isenabled");                
-                proc.WaitForExit(maxWaitTimeInMilliSec);
-                int exitCode = proc.ExitCode;
-                // Any positive exit code means enabled. If the process is still running after the
-                // wait, reading ExitCode throws, which is caught and reported as not enabled.
-                flag = (exitCode > 0) ? true : false;
-                
+                using (Process proc = Process.Start(Environment.ExpandEnvironmentVariables(m_cfg.CeeAppPath), appName + " isenabled"))
+                {
+                    proc.WaitForExit(maxWaitTimeInMilliSec);
+                    int exitCode = proc.ExitCode;
+                    // Any positive exit code means enabled. If the process is still running after the
+                    // wait, reading ExitCode throws, which is caught and reported as not enabled.
+                    flag = (exitCode > 0) ? true : false;
+                }
             }catch (Exception) {
                 flag = false;
             } 

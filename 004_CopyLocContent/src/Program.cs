@@ -16,7 +16,7 @@ namespace CopyLocContent
         private static readonly string DEBUGCC_KEY = "PREVIEWCC";
         private static StringBuilder geoData = new StringBuilder(100);
         private const string REGROOT = @"Software\Velvito-Calmelix\System Properties";
-        private const string REGKEYGBU = @"\GBU";
+        private const string REGKEYGBU = "GBU";
         private const string REGKEYLANGUAGE = @"\language";
         private const string REGKEYCOUNTRY = @"\country";
 
@@ -59,6 +59,9 @@ namespace CopyLocContent
         {
             try
             {
+                // the language folders lie in the business unit's folder, e.g. "LangRes_CPC"
+                sroot = Path.Combine(sroot, gbu);
+
                 //checking for lang_country e.g. "LangRes_CPC\es_US" - where lang: es country: US   
                 string subdir = lang + "_" + country;
                 string dir = Path.Combine(sroot, subdir);

@@ -10,11 +10,23 @@ namespace DorreVan.Common.ActionHandler
         {
             AsyncExecuteCall exeCall = Execute;
 
-            exeCall.BeginInvoke(parameter, null, null);
-            if (callBack != null)
+            exeCall.BeginInvoke(parameter, delegate(IAsyncResult result)
             {
-                callBack(new ActionDoneEventArgs(true));
-            }
+                // The action has run: ending the call tells whether it threw.
+                bool done = true;
+                try
+                {
+                    exeCall.EndInvoke(result);
+                }
+                catch (Exception)
+                {
+                    done = false;
+                }
+                if (callBack != null)
+                {
+                    callBack(new ActionDoneEventArgs(done));
+                }
+            }, null);
         }
         #endregion
 

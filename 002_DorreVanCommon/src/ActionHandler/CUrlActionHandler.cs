@@ -53,10 +53,9 @@ namespace DorreVan.Common.ActionHandler
             }
             catch (Exception e)
             {
-                throw new HPApplicationException("CUrlActionHandler.WebNavigate() failed !",
-                                                "CUrlActionHandler.WebNavigate() failed !",
-                                                    ExceptionSeverity.Error,
-                                                        e);
+                // This runs on a thread of its own, where a thrown exception would end the
+                // program: the failure is logged.
+                Diagnostics.WriteEventLog(e, "CUrlActionHandler.WebNavigate() failed !");
             }
         }
 

@@ -29,7 +29,7 @@ namespace DorreVan.Common.ActionHandler
 
             if (_parameter is string[])
                 myparams = _parameter as string[];
-            else
+            else if (_parameter != null)
                 myparams = new string[] { (string)_parameter };
             
             if(myparams == null)

@@ -155,6 +155,9 @@ namespace AES_MHT_Parser
         {
             try
             {
+                // Each lookup starts over: no entry read yet, in a table of its own.
+                intTraversed = new int[strEntList.Length];
+                dtAES = dtAES.Clone();
 
                 string str = p_strFilePath;
                 int lineCount = 0;
@@ -265,6 +268,9 @@ namespace AES_MHT_Parser
         {
             try
             {
+                // Each lookup starts over: no entry read yet, in a table of its own.
+                intTraversed = new int[strEntList.Length];
+                dtAES = dtAES.Clone();
 
                 string str = p_strFilePath;
                 int lineCount = 0;
@@ -441,7 +447,7 @@ namespace AES_MHT_Parser
                 {
                     if (strpart.ToLower().Contains(s2))
                     {
-                        strSplit = strpart.Remove(strpart.IndexOf(s2), 4);
+                        strSplit = strpart.Remove(strpart.ToLower().IndexOf(s2), 4);
 
                         strSplit = strSplit.Remove(strSplit.IndexOf("="), 1);
 

@@ -95,10 +95,14 @@ namespace nsRegistry
                 SafeHandle shSourceHandle_p = (SafeHandle)fieldInfo.GetValue(registryKey);
                 IntPtr regHandle = shSourceHandle_p.DangerousGetHandle();
                 IntPtr regSubKeyHandle = IntPtr.Zero;
+                int intResult;
                 if (blnAccess64Registry)
-                    RegOpenKeyEx(regHandle, strChildKeyPath, 0, KEY_QUERY_VALUE | KEY_SET_VALUE | KEY_CREATE_SUB_KEY | KEY_WOW64_64KEY, out regSubKeyHandle);
+                    intResult = RegOpenKeyEx(regHandle, strChildKeyPath, 0, KEY_QUERY_VALUE | KEY_SET_VALUE | KEY_CREATE_SUB_KEY | KEY_WOW64_64KEY, out regSubKeyHandle);
                 else
-                    RegOpenKeyEx(regHandle, strChildKeyPath, 0, KEY_QUERY_VALUE | KEY_SET_VALUE | KEY_CREATE_SUB_KEY | KEY_WOW64_32KEY, out regSubKeyHandle);
+                    intResult = RegOpenKeyEx(regHandle, strChildKeyPath, 0, KEY_QUERY_VALUE | KEY_SET_VALUE | KEY_CREATE_SUB_KEY | KEY_WOW64_32KEY, out regSubKeyHandle);
+                // A key that does not exist or may not be opened gives no key.
+                if (intResult != 0)
+                    return null;
 
                 // Create a new Registry key using that handle
                 SafeHandle safeRegHandle = CreateSafeHandleFromCOMRegKey(regSubKeyHandle);

@@ -145,7 +145,7 @@ namespace DorreVan.Common.Utility
             object[] parameters = null;
             try
             {
-                string assemblyFilePath = System.Environment.ExpandEnvironmentVariables(AssemblyFileName);
+                string assemblyFilePath = System.Environment.ExpandEnvironmentVariables(AssemblyFileName ?? string.Empty);
                 if (conditionProcessor != null)
                 {
                     conditionProcessor.AddLogRecord("Execute() " + assemblyFilePath);

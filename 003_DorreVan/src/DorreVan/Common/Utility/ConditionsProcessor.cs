@@ -438,7 +438,8 @@ namespace DorreVan.Common.Utility
         /// <param name="conditionDocument"></param>
         private void MSWCConditions(XmlDocument conditionDocument)
         {
-            bool result = false;
+            // The conditions are joined with And, so the result holds until one fails.
+            bool result = true;
 
             try
             {

@@ -20,6 +20,7 @@ namespace DorreVan.Common.Utility.Controls
         private Thread objThreadProgressBar;
         private ProgressBar progressBar;
         private object thisLock = new object();
+        private volatile bool closed = false;
 
         public PieProgressBar()
         {
@@ -43,6 +44,8 @@ namespace DorreVan.Common.Utility.Controls
 
         public void StartProgressBar()
         {
+            CreateProgressBar();
+            MainGrid.Children.Add(progressBar);
             objTimerCtrl = new DispatcherTimer();
             objTimerCtrl.Interval = TimeSpan.FromMilliseconds(100);
             objTimerCtrl.Tick += new EventHandler(OnTimerTick);
@@ -81,7 +84,8 @@ namespace DorreVan.Common.Utility.Controls
 
         private void BarRoutine()
         {
-            while (true)
+            // Runs until the window closes: at the bar's end, or by ReleaseProgressBar.
+            while (!closed)
             {
                 Thread.Sleep(100);
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new PieProgressBar.ApplicationInvoke(BarRoutineSwitcher));
@@ -98,7 +102,8 @@ namespace DorreVan.Common.Utility.Controls
         /// </summary>
         public void SetPieProgressBar()
         {
-           
+            CreateProgressBar();
+            MainGrid.Children.Add(progressBar);
             PieProgressBar.AsyncReciver AsyncShock = new AsyncReciver(BarRoutine);
 
             AsyncShock.BeginInvoke(null, null);
@@ -110,6 +115,12 @@ namespace DorreVan.Common.Utility.Controls
             
             this.Close();
 
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            closed = true;
+            base.OnClosed(e);
         }
 
 
@@ -137,7 +148,8 @@ namespace DorreVan.Common.Utility.Controls
 
         void ThreadProcProgressBar()
         {
-            while (true)
+            // Ends once the bar is released or has run to its end.
+            while (objThreadProgressBar != null)
             {
                 Thread.Sleep(100);
                 lock (this.thisLock)
