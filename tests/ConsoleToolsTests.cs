@@ -119,6 +119,11 @@ namespace DorreVan.Tests
             int copy = output.IndexOf("Should return 1 - no subdir");
             Assert.True(setup >= 0 && copy > setup, output);
             Assert.Contains("Update complete.", output);
+
+            // a setup that fails fails the update
+            File.WriteAllText(Path.Combine(work, "setup.exe"), "#!/bin/sh\nexit 3\n");
+            Assert.Equal(1, RunMono(work, Path.Combine(work, "UpdateAdvisor.exe"), "", "en_US.UTF-8", out output));
+            Assert.Contains("Update failed", output);
         }
     }
 }

@@ -193,6 +193,8 @@ namespace DorreVan.Tests
 
         public static string Echo(string text) { return "echo:" + text; }
 
+        public static string Hello() { return "hello"; }
+
         [Fact]
         public void ClassAction_RunsAStaticMethodWithExpandedParameters()
         {
@@ -206,6 +208,16 @@ namespace DorreVan.Tests
                 ActionParam = new object[] { "%DV_TEST_FLAVOUR% tea" }
             };
             Assert.Equal("echo:mint tea", action.Execute());
+
+            // an action configured without a parameter list runs a method that takes none
+            ClassAction hello = new ClassAction
+            {
+                AssemblyFileName = typeof(FoundationTests).Assembly.Location,
+                ClassName = typeof(FoundationTests).FullName,
+                MethodName = "Hello",
+                IsStaticMethod = true
+            };
+            Assert.Equal("hello", hello.Execute());
         }
    
         static string Bundle(string title, string type, string param)

@@ -102,6 +102,12 @@ namespace UpdateAdvisor
                 Console.WriteLine(httpPLFGetProcess.StandardOutput.ReadToEnd());
             }
             httpPLFGetProcess.WaitForExit();
+
+            // a setup that fails fails the update
+            if (httpPLFGetProcess.ExitCode != 0)
+            {
+                throw new Exception("setup.exe exited with code " + httpPLFGetProcess.ExitCode);
+            }
         }
 
         private static void LaunchCopyLocContent(bool runSilent)

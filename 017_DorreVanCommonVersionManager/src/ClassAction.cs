@@ -175,7 +175,8 @@ namespace DorreVan.Common.VersionManager
 
 
 				// replace enviroment variables in params
-				int length=m_ActionParam.Length;
+				// An action configured without a parameter list has none to expand.
+				int length = m_ActionParam == null ? 0 : m_ActionParam.Length;
 				for (int i=0; i< length; i++ )
 				{
 					// Only elements whose exact type is string are expanded; for example
@@ -191,7 +192,7 @@ namespace DorreVan.Common.VersionManager
 				if (this._versionManager != null)
 				{
 					string firstParam = string.Empty ;
-					if (this.ActionParam.Length > 0)
+					if (this.ActionParam != null && this.ActionParam.Length > 0)
 					{
 						firstParam = this.ActionParam[0].ToString() ;
 					}
@@ -211,7 +212,7 @@ namespace DorreVan.Common.VersionManager
 				if (this._versionManager != null)
 				{
 					string firstParam = string.Empty ;
-					if (this.ActionParam.Length > 0)
+					if (this.ActionParam != null && this.ActionParam.Length > 0)
 					{
 						firstParam = this.ActionParam[0].ToString() ;
 					}

@@ -484,7 +484,7 @@ namespace DorreVan.PCHealthSecurity.Lib
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values[0] != DependencyProperty.UnsetValue)
+            if (values[0] != DependencyProperty.UnsetValue && values[1] != DependencyProperty.UnsetValue)
             {
                 Converters converter = new Converters();
 

@@ -36,7 +36,8 @@ namespace DorreVan.PCHealthSecurity.Windows
             if (printerListBox.SelectedIndex != -1)
             {
                 currentIndex = printerListBox.SelectedIndex;
-                CategoriesItemsControl.ItemsSource = _printers.GetAssociatedContent((((HPPrinter)printerListBox.SelectedItem))).Items;
+                ContentCategory content = _printers.GetAssociatedContent((HPPrinter)printerListBox.SelectedItem);
+                CategoriesItemsControl.ItemsSource = content != null ? content.Items : null;
             }
         }
 

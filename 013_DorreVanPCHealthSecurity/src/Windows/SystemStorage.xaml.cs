@@ -490,7 +490,9 @@ namespace DorreVan.PCHealthSecurity.Windows
             NoRootDirectoryDriveListBox.Items.Filter = new Predicate<object>(_dtf.IsTypeNoRootDirectory);
 
             DriveListStackPanel.RemoveHandler(ListBox.SelectionChangedEvent, new SelectionChangedEventHandler(OnSelectionChanged));
-            _diskInfo.CollectionChanged -= _diskInfo_CollectionChanged;
+            // Nothing is bound yet when the monitor was not ready.
+            if (_diskInfo != null)
+                _diskInfo.CollectionChanged -= _diskInfo_CollectionChanged;
             _diskInfo = null;
         }
 

@@ -410,6 +410,7 @@ namespace DorreVan.PCHealthSecurity.Windows
                         {
                             RegistryKey objHPRegKey = objReg.MetOpenKey(strHPCUADVISOR);
                             string dtEnd = Convert.ToString(objHPRegKey.GetValue("BaseWarrantyEndDate", null));
+                            objReg.MetCloseKey(objHPRegKey);
                             if (dtEnd != string.Empty)
                             {
                                 _warranty.EndDate = Convert.ToDateTime(dtEnd, CultureInfo.CurrentCulture);
