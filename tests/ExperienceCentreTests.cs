@@ -28,7 +28,6 @@ namespace DorreVan.Tests
             DateTime reload = new DateTime(2027, 5, 6, 7, 8, 9, DateTimeKind.Local);
             data.addUrlReloadTime("http://feeds.example/ec.xml", reload);
 
-            Directory.CreateDirectory(ECConstants.default_ECInternalDataDirectory);
             ECInternalData read = new ECInternalDataPersistence(data).InternalData;
 
             Assert.Equal(new[] { "games" }, read.HiddenCategories);

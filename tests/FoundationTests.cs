@@ -237,7 +237,8 @@ namespace DorreVan.Tests
             {
                 string xml = "<ArrayOfActionBundle>" + Bundle("Open the guide", "url", "http://guide.example/")
                     + Bundle("Run the tool", "exe", "tool.exe") + "</ArrayOfActionBundle>";
-                var bundles = (List<ActionBundle>)new System.Xml.Serialization.XmlSerializer(typeof(List<ActionBundle>)).Deserialize(new StringReader(xml));
+                var serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<ActionBundle>));
+                var bundles = (List<ActionBundle>)serializer.Deserialize(new StringReader(xml));
 
                 Assert.Equal(2, bundles.Count);
                 Assert.Equal("Open the guide", bundles[0].Title);
@@ -245,6 +246,13 @@ namespace DorreVan.Tests
                 Assert.Equal(new[] { "http://guide.example/" }, (string[])bundles[0].Param);
                 Assert.Equal("Run the tool", bundles[1].Title);
                 Assert.Equal("exe", bundles[1].Action.ActionType);
+
+                // written out as read, and read again
+                StringWriter written = new StringWriter();
+                serializer.Serialize(written, bundles);
+                var again = (List<ActionBundle>)serializer.Deserialize(new StringReader(written.ToString()));
+                Assert.Equal(new[] { "http://guide.example/" }, (string[])again[0].Param);
+                Assert.Equal(new[] { "tool.exe" }, (string[])again[1].Param);
             }
             finally
             {

@@ -139,7 +139,7 @@ namespace DorreVan.ECenter.ECLibrary
             // Perform a rank comparison first
             if (this.ranking != category.ranking)
             {
-                return category.ranking - this.ranking; // expose highly ranked categories first
+                return this.ranking - category.ranking; // expose highly ranked (lower valued) categories first
             }
 
             // Here, ranking is equal

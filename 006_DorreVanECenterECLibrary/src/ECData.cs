@@ -1310,8 +1310,11 @@ namespace DorreVan.ECenter.ECLibrary
             ECLogger.Log("Bailing on null stream");
             return false;
          }
-         XmlReader rss=XmlReader.Create(stream,xrsfeed);
-         feed.Load(rss);
+         using (stream)
+         using (XmlReader rss=XmlReader.Create(stream,xrsfeed))
+         {
+            feed.Load(rss);
+         }
          XmlNodeList nodes1=feed.ChildNodes;
          for (int k1=0;k1<nodes1.Count;k1++)
          {
@@ -2799,6 +2802,7 @@ namespace DorreVan.ECenter.ECLibrary
          {
             MemoryStream s=new MemoryStream();
             ico.Save(s);
+            s.Position=0;
             BitmapImage b=new BitmapImage();
             b.BeginInit();
             b.StreamSource=s;

@@ -316,6 +316,7 @@ namespace DorreVan.ECenter.ECLibrary
                 if (value != iconhint)
                 {
                     iconhint = value;
+                    NotifyPropertyChanged("IconHint");
                 }
             }
         }

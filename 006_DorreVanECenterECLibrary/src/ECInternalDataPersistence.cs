@@ -127,6 +127,9 @@ namespace DorreVan.ECenter.ECLibrary
             // Setup the External Data File.
             this.xmlDataURL = ECConstants.default_ECInternalDataURL;
 
+            // Verify the Directory Structure
+            VerifyDataDirectory();
+
             // Null Internal Data?
             if (internalData == null)
             {

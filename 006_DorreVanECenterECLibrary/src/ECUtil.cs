@@ -597,14 +597,27 @@ namespace DorreVan.ECenter.ECLibrary
             byte[] bytes = new byte[8192];
             int bytes_read = bytes.Length;
 
-            while (src.CanRead && bytes_read != 0)
+            try
             {
-                bytes_read = bytes.Length;
-                bytes_read = src.Read(bytes, 0, bytes_read);
-                dest.Write(bytes, 0, bytes_read);
+                while (src.CanRead && bytes_read != 0)
+                {
+                    bytes_read = bytes.Length;
+                    bytes_read = src.Read(bytes, 0, bytes_read);
+                    dest.Write(bytes, 0, bytes_read);
+                }
             }
-            dest.Close();
-            src.Close();
+            catch
+            {
+                // a read that fails midway leaves no part of the feed in the cache
+                dest.Close();
+                File.Delete(ECConstants.ECCacheDirectory + cachefile);
+                throw;
+            }
+            finally
+            {
+                dest.Close();
+                src.Close();
+            }
             return getcache(uri);
         }
 

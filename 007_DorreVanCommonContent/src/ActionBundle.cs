@@ -200,15 +200,19 @@ namespace DorreVan.Common.Content
             writer.WriteString(this.action.ActionType);
             writer.WriteEndElement();
 
+            // A parameter read from XML is held as a string array; it is written as the list of
+            // strings that a reader accepts.
+            object param = this.param is string[] ? new List<string>((string[])this.param) : this.param;
+
             writer.WriteStartElement("actionParamType");
-            writer.WriteString(this.param.GetType().AssemblyQualifiedName);
+            writer.WriteString(param.GetType().AssemblyQualifiedName);
             writer.WriteEndElement();
 
             writer.WriteStartElement("actionParam");
             // The serializer is built for the parameter's runtime type, the same type whose
             // assembly-qualified name was written just above, so a reader can resolve it again.
-            System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(this.param.GetType());
-            ser.Serialize(writer, this.param);
+            System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(param.GetType());
+            ser.Serialize(writer, param);
             writer.WriteEndElement();
         }
 

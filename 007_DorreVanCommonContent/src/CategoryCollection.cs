@@ -329,10 +329,12 @@ namespace DorreVan.Common.Content
                 settings.ValidationFlags = XmlSchemaValidationFlags.ReportValidationWarnings;
 
                 XmlDocument doc = new XmlDocument();
-                XmlReader reader = XmlReader.Create(path, settings);
                 // Load validates while reading, and Validate checks the loaded tree again with the
                 // same callback, so one problem may be reported by both passes.
-                doc.Load(reader);
+                using (XmlReader reader = XmlReader.Create(path, settings))
+                {
+                    doc.Load(reader);
+                }
                 doc.Validate(ValidationCallback);
             }
             catch (Exception ex)

@@ -61,6 +61,9 @@ namespace DorreVan.Common.Messaging.Clients
 				{
 					Monitor.Wait( SYNC_OBJECT ) ;
 				}
+
+				// stop() was called: the channel and its named pipe are released
+				ChannelServices.UnregisterChannel( ipcChannel ) ;
 			}
 			catch( Exception ex )
 			{

@@ -166,6 +166,9 @@ namespace DorreVan.Common.Messaging.Clients
             }
             finally
             {
+                // the watcher stops raising events once it is released
+                if (m_Watch != null)
+                    m_Watch.Dispose();
                 m_Watch = null;
             }
 

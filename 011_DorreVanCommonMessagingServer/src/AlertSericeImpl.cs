@@ -393,17 +393,18 @@ namespace DorreVan.Common.Messaging.Server
                     myCommand.Parameters.AddWithValue(FilterProps[i].ToString(), MsgFilter.GetFilterMsgProperty(FilterProps[i].ToString()));
                 }
 
-                //execute the query
-                OleDbDataReader myReader = myCommand.ExecuteReader();
-
-                //Populate the result of the query into the collection (observable collection)
-                if (myReader != null)
+                //execute the query; the reader is closed before the connection runs another command
+                using (OleDbDataReader myReader = myCommand.ExecuteReader())
                 {
-                    while (myReader.Read())
+                    //Populate the result of the query into the collection (observable collection)
+                    if (myReader != null)
                     {
-                        Message msg = PopulateMessage(ClientID, myReader);
+                        while (myReader.Read())
+                        {
+                            Message msg = PopulateMessage(ClientID, myReader);
 
-                        ObsCol.Add(msg);
+                            ObsCol.Add(msg);
+                        }
                     }
                 }
 
@@ -520,17 +521,18 @@ namespace DorreVan.Common.Messaging.Server
                     myCommand.Parameters.AddWithValue(FilterProps[i].ToString(), MsgFilter.GetFilterMsgProperty(FilterProps[i].ToString()));
                 }
 
-                //execute the query
-                OleDbDataReader myReader = myCommand.ExecuteReader();
-
-                //Populate the result of the query into the collection (observable collection)
-                if (myReader != null)
+                //execute the query; the reader is closed before the connection runs another command
+                using (OleDbDataReader myReader = myCommand.ExecuteReader())
                 {
-                    while (myReader.Read())
+                    //Populate the result of the query into the collection (observable collection)
+                    if (myReader != null)
                     {
-                        Message msg = PopulateMessage(ClientID, myReader);
+                        while (myReader.Read())
+                        {
+                            Message msg = PopulateMessage(ClientID, myReader);
 
-                        Msglist.Add(msg);
+                            Msglist.Add(msg);
+                        }
                     }
                 }
 
@@ -844,13 +846,15 @@ namespace DorreVan.Common.Messaging.Server
 
                 OleDbCommand myCommand = new OleDbCommand(query, m_MessageListConnection);
                 myCommand.Parameters.AddWithValue(Message.ID, (Object)MsgIdentifier ?? DBNull.Value);
-                OleDbDataReader dataReader = myCommand.ExecuteReader();
-                if (dataReader != null)
+                using (OleDbDataReader dataReader = myCommand.ExecuteReader())
                 {
-                    while (dataReader.Read())
+                    if (dataReader != null)
                     {
-                        msg = PopulateMessage(ClientID, dataReader);
+                        while (dataReader.Read())
+                        {
+                            msg = PopulateMessage(ClientID, dataReader);
 
+                        }
                     }
                 }
 
@@ -889,7 +893,8 @@ namespace DorreVan.Common.Messaging.Server
                 {
                     propName = (String)keyNames.Current;
                     propType = Message.getPropertyType(propName);
-                    propValue = dr[propName].ToString();
+                    // A NULL column leaves the property at its default.
+                    propValue = dr[propName] is DBNull ? null : dr[propName].ToString();
                     if (propValue != null)
                     {
                         if (!propType.BaseType.FullName.CompareTo("System.Enum").Equals(0))
@@ -1069,14 +1074,17 @@ namespace DorreVan.Common.Messaging.Server
                 Monitor.Enter(this);
 
                 OleDbCommand myCommand = new OleDbCommand(query, m_MessageListConnection);
-                OleDbDataReader myReader = myCommand.ExecuteReader();
                 MessageList msgList = new MessageList();
-                while (myReader.Read())
+                // the reader is closed before the delete runs on the same connection
+                using (OleDbDataReader myReader = myCommand.ExecuteReader())
                 {
-                    Message expiredMsg = PopulateMessage(ClientId, myReader);
-                    msgList.Add(expiredMsg);
+                    while (myReader.Read())
+                    {
+                        Message expiredMsg = PopulateMessage(ClientId, myReader);
+                        msgList.Add(expiredMsg);
 
 
+                    }
                 }
                 if (msgList.Count > 0)
                     DeleteSelectedMessages(ClientId, msgList, Enum_Store.TODO_MESSAGE);
@@ -1164,19 +1172,26 @@ namespace DorreVan.Common.Messaging.Server
 
                 OleDbCommand myCommand = new OleDbCommand(qry, m_MessageListConnection);
                 myCommand.Parameters.AddWithValue(Message.NEXTALERTTIME, DateTime.Now.ToString());
-                OleDbDataReader myReader = myCommand.ExecuteReader();
-
-                if (myReader != null)
+                MessageList dueList = new MessageList();
+                // the due alerts are read first; the updates run once the reader is closed
+                using (OleDbDataReader myReader = myCommand.ExecuteReader())
                 {
-                    while (myReader.Read())
+                    if (myReader != null)
                     {
-                        msg = PopulateMessage(clientID, myReader);
-                        msg.Alert = true;
-                        msg.NextAlertTime = msg.NextAlertTime.AddMinutes(msg.AlertFrequency);
-                        msg.RemaingAlerts = msg.RemaingAlerts - 1;
+                        while (myReader.Read())
+                        {
+                            msg = PopulateMessage(clientID, myReader);
+                            msg.Alert = true;
+                            msg.NextAlertTime = msg.NextAlertTime.AddMinutes(msg.AlertFrequency);
+                            msg.RemaingAlerts = msg.RemaingAlerts - 1;
 
-                        this.UpdateMessage(clientID, msg, toStore);
+                            dueList.Add(msg);
+                        }
                     }
+                }
+                foreach (Message due in dueList)
+                {
+                    this.UpdateMessage(clientID, due, toStore);
                 }
             }
             catch (Exception excp)

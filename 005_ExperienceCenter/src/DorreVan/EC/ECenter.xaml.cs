@@ -108,6 +108,11 @@ namespace DorreVan.ECenter
 		{
 			lock (_networkLock)
 			{
+				// A page loaded again lets go of the monitor it attached before.
+				if (_connInfo != null)
+					_connInfo.PropertyChanged -= _connInfo_PropertyChanged;
+				if (_inetMon != null)
+					_inetMon.SetMode(MonitoringMode.Off);
 				_inetMon = new InternetMonitor();
 				_connInfo = _inetMon.GetMonitoredPrimaryConnection();
 				if (_connInfo != null)

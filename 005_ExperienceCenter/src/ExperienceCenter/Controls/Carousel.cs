@@ -193,6 +193,11 @@ namespace ExperienceCenter.Controls
 
         public Carousel()
         {
+            // Each control gets rows of its own; the registered defaults are shared by all.
+            FrontItems = new ObservableCollection<Object>();
+            BackItems = new ObservableCollection<Object>();
+            ItemsVisuals = new ObservableCollection<CarouselItem>();
+
             OnRenderFrameHandler = new EventHandler(OnRenderFrame);
 
             Loaded += new RoutedEventHandler(Carousel_Loaded);
@@ -484,6 +489,8 @@ namespace ExperienceCenter.Controls
         /// </summary>
         protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
+            // The base handler clears the selection of a removed item, so it is taken first.
+            object selectedItem = SelectedItem;
             base.OnItemsChanged(e);
 
             if (!IsActivated)
@@ -492,7 +499,7 @@ namespace ExperienceCenter.Controls
             if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove ||
                 e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Replace)
             {
-                if (e.OldItems.IndexOf(SelectedItem) != -1)
+                if (e.OldItems.IndexOf(selectedItem) != -1)
                 {
                     ScrollClockwise();
                 }

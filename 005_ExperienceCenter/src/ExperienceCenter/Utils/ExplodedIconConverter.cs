@@ -11,7 +11,7 @@ namespace ExperienceCenter.Utils
         {
             BitmapImage imageBlack = new BitmapImage();
             
-                string path = @"pack://siteoforigin:,,,/Pillars/ECenter/Images/CategoryIcons/" + value.ToString() + "-selected.png";
+                string path = @"pack://siteoforigin:,,,/Pillars/ECenter/Images/CategoryIcons/" + value + "-selected.png";
                 Uri resourceUri = new Uri(path);
 
                 string FileName= System.Environment.CurrentDirectory + resourceUri.LocalPath;
