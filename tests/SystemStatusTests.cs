@@ -87,8 +87,9 @@ namespace DorreVan.Tests
         // The monitors' content (007 Content) needs PresentationCore to load, which Mono lacks: these
         // two follow the monitors up to the content they choose.
         [Fact]
-        public void InternetMonitor_TakesTheMachinesPrimaryInterface()
+        public void InternetMonitor_TakesTheMachinesPrimaryInterfaceAndMeasuresItsTraffic()
         {
+            Setting("InternetMonitorConfig", "BandwidthRefreshInterval", 200L);
             InternetMonitor monitor = new InternetMonitor();
             ConnectionInfo connection = monitor.GetMonitoredPrimaryConnection();
             // as the internet tile and the experience centre attach them
@@ -97,7 +98,45 @@ namespace DorreVan.Tests
             WaitUntil(() => connection.Connected == connected);
             Thread.Sleep(500);
             Assert.Equal(connected, connection.Connected);
+            if (connected)
+            {
+                // the bytes of each interval give the bandwidth
+                WaitUntil(() => connection.PerformanceMetrics.DownloadBPS > 0);
+            }
             monitor.SetMode(MonitoringMode.Off);
+        }
+
+        [Fact]
+        public void Firewall_FallsBackToTheWindowsFirewallWhereWmiKnowsNone()
+        {
+            // as SecurityManager starts it without the vendor's status server; here WMI has no
+            // security centre and no firewall manager is registered, so the fallback finds nothing
+            Firewall firewall = new Firewall();
+            firewall.Initialize(null);
+            Assert.Equal(AppStatus.ATTENTION, firewall.Status);
+            Assert.Equal(AppStatus.ATTENTION, firewall.State);
+        }
+
+        [Fact]
+        public void ConnectionInfo_TakesItsStateFromTheQualityOfItsMetrics()
+        {
+            ConnectionInfo connection = new ConnectionInfo(null);
+            ConnectionPerformance metrics = new ConnectionPerformance();
+            connection.PerformanceMetrics = metrics;
+            metrics.QualityIndex = 50;
+            Assert.Equal(NetworkState.BROAD_OK, connection.NetworkState);
+
+            // a quality below the level it warns at is fair
+            metrics.WarnAtQuality = 60;
+            metrics.QualityIndex = 55;
+            Assert.Equal(NetworkState.BROAD_FAIR, connection.NetworkState);
+
+            // metrics that were replaced no longer count, and none at all is allowed
+            connection.PerformanceMetrics = new ConnectionPerformance();
+            metrics.QualityIndex = 0;
+            Assert.Equal(NetworkState.BROAD_FAIR, connection.NetworkState);
+            connection.PerformanceMetrics = null;
+            Assert.Null(connection.PerformanceMetrics);
         }
 
         [Fact]

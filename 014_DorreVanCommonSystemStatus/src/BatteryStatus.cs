@@ -39,7 +39,7 @@ namespace DorreVan.Common.SystemStatus
         {
             PropertyChangedEventHandler p = PropertyChanged;
             if (p != null)
-                this.PropertyChanged(this, new PropertyChangedEventArgs(name));
+                p(this, new PropertyChangedEventArgs(name));
         }
 
         /// <summary>

@@ -176,7 +176,8 @@ namespace DorreVan.Common.SystemStatus
                 hpPrinter.PrinterModel = hpPrinterModel;
                 hpPrinter.InstalledPrinterType = installedPrinterType;
 
-                UInt16 printerStatus = (UInt16)win32Printer.Properties["ExtendedDetectedErrorState"].Value;
+                // a printer that reports no error state reads as 0
+                UInt16 printerStatus = Convert.ToUInt16(win32Printer.Properties["ExtendedDetectedErrorState"].Value);
 
                 if ((int)printerStatus > 15)
                     hpPrinter.PrinterStatus = HPPrinter.PrinterErrorStatusEnum.OTHER;
@@ -353,10 +354,18 @@ namespace DorreVan.Common.SystemStatus
 
                     foreach (ManagementObject printer in printerInstances)
                     {
-                        newPrinterObject = CreateHPPrinterObject(printer, null);
-                        if (newPrinterObject != null)
+                        // a printer that cannot be read is left out; the others are still listed
+                        try
                         {
-                            app.Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new DispatcherOperationCallback(AddPrinter), newPrinterObject);
+                            newPrinterObject = CreateHPPrinterObject(printer, null);
+                            if (newPrinterObject != null)
+                            {
+                                app.Dispatcher.BeginInvoke(DispatcherPriority.DataBind, new DispatcherOperationCallback(AddPrinter), newPrinterObject);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Debug.WriteLine("Exception:" + ex.ToString());
                         }
                     }
 

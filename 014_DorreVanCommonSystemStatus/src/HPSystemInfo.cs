@@ -112,6 +112,7 @@ namespace DorreVan.Common.SystemStatus
                     SerialNumber = GetInfoStringFromReg(regkey, SERIAL_REG);
                     ProductNumber = GetInfoStringFromReg(regkey, PRODUCT_REG);
                     SystemManufacturer = GetInfoStringFromReg(regkey, SYSTEMMANUFACTURER_REG);                    
+                    regkey.Close();
                 }
                 else
                 {

@@ -436,8 +436,8 @@ namespace DorreVan.Common.SystemStatus
 				try
 				{
 					// The alert-service connection is made once, on the first pass that reaches
-					// here, and its client id is reused by every later sync.
-					if (msgServer == null)
+					// here and connects, and its client id is reused by every later sync.
+					if (msgServer == null || msgClientId == null)
 					{
 						msgServer = AlertServiceManager.GetAlertService();
 						msgClientId = msgServer.Connect();
@@ -523,6 +523,11 @@ namespace DorreVan.Common.SystemStatus
 			// Check to see if no scans have occurred
 			// and launch it if not, as long as HPHC path was not invalid
 			string scanDate = objASL.getHCScanDate();
+			DateTime scanned;
+			if (DateTime.TryParse(scanDate, out scanned))
+			{
+				LastScanDate = scanned;
+			}
 
 			// An empty scan date means no scan has run; a scan is only requested from the second
 			// pass on, because firstLaunch is still true during the first.

@@ -193,7 +193,9 @@ namespace DorreVan.Common.SystemStatus
             {
                 myDefaultCategory = m_col.GetCategory(0);
             }
-            m_conn.DefaultAction = myDefaultCategory.Items[0].Actions[0];
+            // the category made for a missing states file has no items
+            if (myDefaultCategory.Items.Count > 0)
+                m_conn.DefaultAction = myDefaultCategory.Items[0].Actions[0];
             return myDefaultCategory;
         }
 

@@ -33,8 +33,7 @@ namespace DorreVan.Common.SystemStatus
         IMessagingServer m_msgServer;
         string m_msgClientId;
 	    /// <summary>
-	    /// Set by GetInstance on the first call and returned after that, even when the
-	    /// constructor's setup threw partway.
+	    /// Set by GetInstance on the first call whose setup succeeds, and returned after that.
 	    /// </summary>
 	    static PCAlertManager m_instance; 
         /// <summary>
@@ -63,9 +62,11 @@ namespace DorreVan.Common.SystemStatus
 	        catch(Exception e)
 	        {
 		        // Walks the whole InnerException chain so each nested cause gets its own message
-		        // box. The error is not rethrown, so GetInstance still returns a manager.
+		        // box. The error is then rethrown, so GetInstance keeps no half-made manager and
+		        // the next call tries again.
 		        for(Exception ex=e; ex!=null; ex=ex.InnerException)
 			        MessageBox.Show("Msg:"+ex.Message+"\nStack:"+ex.StackTrace, "Crash! Burn!");
+		        throw;
 	        }
         }
 

@@ -83,7 +83,7 @@ namespace DorreVan.Common.SystemStatus
             c_CriticalBroadLat = m_cfg.CriticalBroadLat;
             c_CriticalNarrowLat = m_cfg.CriticalNarrowLat;
             c_MaxCapasityModifier = m_cfg.MaxCapasityModifier;
-            c_WarnAtQuality = m_cfg.WarnAtQuality;
+            c_WarnAtQuality = warnAtQuality = m_cfg.WarnAtQuality;
             c_WarnBroadLat = m_cfg.WarnBroadLat;
             c_WarnNarrowLat = m_cfg.WarnNarrowLat;
         }
@@ -362,7 +362,7 @@ namespace DorreVan.Common.SystemStatus
         {
             get
             {
-                return c_WarnAtQuality;
+                return warnAtQuality;
             }
             set
             {
@@ -406,18 +406,21 @@ namespace DorreVan.Common.SystemStatus
                     double sampleWeight = 1.0 - (2.0 / samples);
                     if (sampleWeight > 0)
                     {
+                        DownloadBPS = (long)((double)(stats.BytesReceived - m_oldBytesDown + (sampleWeight * DownloadBPS)) / (1.0 + sampleWeight)) + 1;
+                        UploadBPS = (long)((double)(stats.BytesSent - m_oldBytesUp + (sampleWeight * UploadBPS)) / (1.0 + sampleWeight)) + 1;
+                        // the next frame's traffic is counted from here
+                        m_oldBytesDown = stats.BytesReceived;
+                        m_oldBytesUp = stats.BytesSent;
                         if (m_downloadBPS == 0 ||
                             m_uploadBPS == 0 ||
                             m_maxDownloadBPS == 0)
                         {
                             return;
                         }
-                        DownloadBPS = (long)((double)(stats.NonUnicastPacketsReceived - m_oldBytesDown + (sampleWeight * DownloadBPS)) / (1.0 + sampleWeight)) + 1;
-                        UploadBPS = (long)((double)(stats.NonUnicastPacketsSent - m_oldBytesUp + (sampleWeight * UploadBPS)) / (1.0 + sampleWeight)) + 1;
 
                         long criticalLatency = (type == ConnectionInfo.ConnectionType.NARROWBAND) ? c_CriticalNarrowLat : c_CriticalBroadLat;
                         long latency = Math.Max(m_getewayLatency, m_dnsLatency);
-                        latency = latency / Math.Max(c_MaxCapasityModifier * ( (m_uploadBPS / m_maxUploadBPS) + (m_downloadBPS / m_maxDownloadBPS)), 1);
+                        latency = (long)(latency / Math.Max(c_MaxCapasityModifier * ( ((double)m_uploadBPS / m_maxUploadBPS) + ((double)m_downloadBPS / m_maxDownloadBPS)), 1));
                         if (latency == 0)
                         {
                             latency = 1;
@@ -428,8 +431,8 @@ namespace DorreVan.Common.SystemStatus
             }
             else
             {
-                m_oldBytesDown = stats.NonUnicastPacketsReceived;
-                m_oldBytesUp = stats.NonUnicastPacketsSent;
+                m_oldBytesDown = stats.BytesReceived;
+                m_oldBytesUp = stats.BytesSent;
             }
         }
 
@@ -553,7 +556,7 @@ namespace DorreVan.Common.SystemStatus
         {
             get
             {
-                return m_net.Speed;
+                return m_net == null ? 0 : m_net.Speed;
             }
         }
 
@@ -569,8 +572,12 @@ namespace DorreVan.Common.SystemStatus
                 {
                     return;
                 }
+                // only the metrics in place drive the state
+                if (m_metrics != null)
+                    m_metrics.PropertyChanged -= MetricsPropChanged;
                 m_metrics = value;
-                m_metrics.PropertyChanged += new PropertyChangedEventHandler(MetricsPropChanged);
+                if (m_metrics != null)
+                    m_metrics.PropertyChanged += new PropertyChangedEventHandler(MetricsPropChanged);
             }
         }
 

@@ -170,10 +170,12 @@ namespace DorreVan.Common.SystemStatus
                 if (fwenabled)
                 {
                     Status = AppStatus.ENABLED;
+                    State = AppStatus.ENABLED;
                 }
                 else
                 {
                     Status = AppStatus.DISABLED ;
+                    State = AppStatus.DISABLED;
                 }
                 LaunchApp = ActionManager.GetActionHandler("exe");
                 LaunchAppParam = new string[2] { "%windir%\\System32\\control.exe", "/name Microsoft.WindowsFirewall" };
@@ -202,19 +204,29 @@ namespace DorreVan.Common.SystemStatus
                 }
             }
             
-            firewallScope.Connect();
+            ManagementObjectCollection objectCollection;
+            try
+            {
+                // Connect, class creation and GetInstances throw when the namespace or class is
+                // absent: WMI knows no firewall then.
+                firewallScope.Connect();
 
-            ManagementPath path = new ManagementPath("FirewallProduct");
-            ManagementClass firewallProduct = new ManagementClass(firewallScope, path, null);
-            if (null == firewallProduct)
+                ManagementPath path = new ManagementPath("FirewallProduct");
+                ManagementClass firewallProduct = new ManagementClass(firewallScope, path, null);
+                if (null == firewallProduct)
+                {
+                    return false;
+                }
+            
+                objectCollection = firewallProduct.GetInstances();
+                if (null == objectCollection || 0 == objectCollection.Count)
+                {
+                    return false ;
+                }
+            }
+            catch (Exception)
             {
                 return false;
-            }
-            
-            ManagementObjectCollection objectCollection = firewallProduct.GetInstances();
-            if (null == objectCollection || 0 == objectCollection.Count)
-            {
-                return false ;
             }
 
             foreach (ManagementObject instance in objectCollection)
@@ -397,7 +409,7 @@ namespace DorreVan.Common.SystemStatus
                     ProductVersion = (string)instance.Properties["versionNumber"].Value;
 
                     LaunchAppParam = new List<string>(2);
-                    indexLink = instance.Properties["pathToSignedProductExe"].Value.ToString();
+                    indexLink = Convert.ToString(instance.Properties["pathToSignedProductExe"].Value);
                     if (string.IsNullOrEmpty(indexLink))
                     {
                         if (DisplayName.Equals("Symantec Antivirus", StringComparison.OrdinalIgnoreCase))

@@ -275,7 +275,7 @@ namespace DorreVan.Common.SystemStatus {
             if (contentCategory != null) {
                 contentItem = contentCategory.GetContentBlock(statusName);
 
-                if (contentItem != null && !securityAppTypeID.Equals("Antivirus")) {
+                if (contentItem != null && !securityAppTypeID.Equals("Antivirus", StringComparison.OrdinalIgnoreCase)) {
                     if (securityApp.Status != AppStatus.NOT_INSTALLED) {
                         // This writes into the block held by the loaded collection, so the launch
                         // action persists across calls. For NOT_INSTALLED the block keeps whatever

@@ -99,7 +99,7 @@ namespace DorreVan.Common.SystemStatus.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("20")]
+        [global::System.Configuration.DefaultSettingValueAttribute("200")]
         public long CriticalBroadLat {
             get {
                 return ((long)(this["CriticalBroadLat"]));
