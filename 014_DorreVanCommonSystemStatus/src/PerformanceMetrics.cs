@@ -52,7 +52,6 @@ namespace DorreVan.Common.SystemStatus
         long c_CriticalBroadLat;
         long c_CriticalNarrowLat;
         long c_MaxCapasityModifier;
-        float c_WarnAtQuality;
         long c_WarnBroadLat;
         long c_WarnNarrowLat;
 
@@ -83,7 +82,7 @@ namespace DorreVan.Common.SystemStatus
             c_CriticalBroadLat = m_cfg.CriticalBroadLat;
             c_CriticalNarrowLat = m_cfg.CriticalNarrowLat;
             c_MaxCapasityModifier = m_cfg.MaxCapasityModifier;
-            c_WarnAtQuality = warnAtQuality = m_cfg.WarnAtQuality;
+            warnAtQuality = m_cfg.WarnAtQuality;
             c_WarnBroadLat = m_cfg.WarnBroadLat;
             c_WarnNarrowLat = m_cfg.WarnNarrowLat;
         }
