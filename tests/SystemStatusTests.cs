@@ -103,6 +103,8 @@ namespace DorreVan.Tests
                 // the bytes of each interval give the bandwidth
                 WaitUntil(() => connection.PerformanceMetrics.DownloadBPS > 0);
             }
+            // Load gives no categories here (no PresentationCore), as for a missing states file: the monitor offers the empty fallback
+            Assert.Equal("critical", monitor.GetAssociatedContent().Id);
             monitor.SetMode(MonitoringMode.Off);
         }
 

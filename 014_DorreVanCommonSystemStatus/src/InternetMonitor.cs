@@ -186,6 +186,10 @@ namespace DorreVan.Common.SystemStatus
             catch (IOException)
             {
                 m_col = new CategoryCollection();
+            }
+            // Load logs a missing or unreadable states file and gives an empty collection
+            if (m_col.Categories.Count == 0)
+            {
                 m_col.Categories.Add(new ContentCategory("critical", "missing internet states def", new List<DorreVan.Common.Content.Content>(1)));
             }
             myDefaultCategory = m_col.GetCategory(getCatForState(GetMonitoredPrimaryConnection()));
