@@ -78,7 +78,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
 		/// </summary>
 		public void writeElement(string name, string type, Hashtable attributes)
 		{
-			ICeeElementSequence ltSeq = null;
+			ICeeElementSequence elementSeq = null;
 			try
 			{
 				Monitor.Enter(SHARED_ACCESS);
@@ -88,14 +88,14 @@ namespace DorreVan.Common.Ceement.CeeWriter
                 if (m_stopWorkerThread == false && CeeManager.isUserOptedIn())
                 {
                     // Add element and its attribute into local memory buffer.
-					ltSeq = m_ceeElementBuffer.addElement(name, type);
+					elementSeq = m_ceeElementBuffer.addElement(name, type);
 
                     if (attributes != null){
                         // Each value is cast to string; a non-string value throws, the exception
                         // is swallowed below, and the element stays buffered with only the
                         // attributes added before it.
                         foreach (string key in attributes.Keys) {                      
-                            m_ceeElementBuffer.addElementAttribute(ltSeq, key, (string)attributes[key]);
+                            m_ceeElementBuffer.addElementAttribute(elementSeq, key, (string)attributes[key]);
                         }
                     }
 
@@ -195,7 +195,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
                         saveCeeLogToTmp(newCeeLog, ceeTmpFilePath);
                         // The next deadline counts from now, not from the old deadline, so a late
                         // run does not cause a string of back-to-back reports.
-                        m_cfg.NextTransferTime = DateTime.Now.AddHours((double)m_cfg.CeeIntervalInHour);
+                        m_cfg.NextTransferTime = DateTime.Now.AddHours(m_cfg.CeeIntervalInHour);
                         m_cfg.Save();
                     }
                     else if (m_ceeElementBuffer.Count > 0)
@@ -426,9 +426,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
         /// </summary>
         private MemoryStream serializeCeeLog(CeeLog ceeLog)
         {
-            MemoryStream ceeStream = null;
-
-            ceeStream = new MemoryStream();
+            MemoryStream ceeStream = new MemoryStream();
 
             // Create XML CEE information using CEE log.
             XmlSerializer serializer = new XmlSerializer(typeof(CeeLog));

@@ -24,7 +24,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
                     int exitCode = proc.ExitCode;
                     // Any positive exit code means enabled. If the process is still running after the
                     // wait, reading ExitCode throws, which is caught and reported as not enabled.
-                    flag = (exitCode > 0) ? true : false;
+                    flag = exitCode > 0;
                 }
             }catch (Exception) {
                 flag = false;
@@ -57,8 +57,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
         public static bool optInFileExists()
         {
             FileInfo optInFile = new FileInfo(Environment.ExpandEnvironmentVariables(m_cfg.SysOptInPath));
-            bool exists = optInFile.Exists;
-            return exists;
+            return optInFile.Exists;
         }
 
         public static void launchCeement(string appName) 

@@ -68,7 +68,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
             
             // The complement gives a value from 0 to 2^32 - 1, returned as a non-negative long;
             // empty input gives ~0xFFFFFFFF = 0.
-            return _crc32_value= ~_crc32_value;            
+            return ~_crc32_value;            
         }
         
         /// <summary>
@@ -86,7 +86,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
                 CalcCrc32((byte)_str_buff[i],ref _crc32_value);
             }
             
-            return _crc32_value= ~_crc32_value;
+            return ~_crc32_value;
         }
         
         
@@ -104,7 +104,7 @@ namespace DorreVan.Common.Ceement.CeeWriter
                 CalcCrc32(_buffer[i],ref _crc32_value);
             }
             
-            return _crc32_value= ~_crc32_value;
+            return ~_crc32_value;
         }
         /// <summary>
         /// calculate CRC 32
