@@ -25,22 +25,19 @@ namespace DorreVan.Common.ActionHandler
             }
         }
 
-        public override void Execute(object _params)
+        public override void Execute(object parameter)
         {
             try
             {
-                UniversalLauncher launcher = UniversalLauncher.Instance;
-                launcher.Launch(_params);
+                UniversalLauncher.Instance.Launch(parameter);
             }
             catch (Exception ex)
             {
-                HPApplicationException hpae = new HPApplicationException(
+                throw new HPApplicationException(
                         ex.Message,
                         "IXVEVO Application Exception",
                         ExceptionSeverity.Error,
                         ex);
-
-                throw hpae;
             }
         }
         #endregion

@@ -10,10 +10,10 @@ namespace DorreVan.Common.ActionHandler
         private string pillarUid;
         private IViewChanger viewChanger;
 
-        public MarketSearchAction(string _pillar_uid, IViewChanger _view_changer)
+        public MarketSearchAction(string pillarUid, IViewChanger viewChanger)
         {
-            pillarUid = _pillar_uid;
-            viewChanger = _view_changer;
+            this.pillarUid = pillarUid;
+            this.viewChanger = viewChanger;
         }
 
         public override void Execute(object parameter)

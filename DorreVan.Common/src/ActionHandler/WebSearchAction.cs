@@ -23,14 +23,14 @@ namespace DorreVan.Common.ActionHandler
             set { domain = value; }
         }
 
-        public override void Execute(object _parameter)
+        public override void Execute(object parameter)
         {
             string[] myparams = null;
 
-            if (_parameter is string[])
-                myparams = _parameter as string[];
-            else if (_parameter != null)
-                myparams = new string[] { (string)_parameter };
+            if (parameter is string[])
+                myparams = parameter as string[];
+            else if (parameter != null)
+                myparams = new string[] { (string)parameter };
             
             if(myparams == null)
                 return;

@@ -6,11 +6,11 @@ namespace DorreVan.Common.ActionHandler
 {
     public class ActionManager
     {
-        private static Hashtable objArrayHandlers = new Hashtable();
+        private static Hashtable handlers = new Hashtable();
         
         public static IActionHandler GetActionHandler(string actionType)
         {
-            IActionHandler handler = (IActionHandler)  objArrayHandlers[actionType];
+            IActionHandler handler = (IActionHandler)  handlers[actionType];
             if(handler == null)
             {
                 handler = CreateHandler(actionType);
@@ -18,28 +18,28 @@ namespace DorreVan.Common.ActionHandler
 				{
 					throw new ActionHandlerNotRegistered("No handler for action type, " + actionType);
 				}
-				objArrayHandlers.Add(actionType, handler);
+				handlers.Add(actionType, handler);
             }
             return handler;
         }
 
         public static void RegisterActionHandler(string actionType, IActionHandler handler)
         {
-            if (!objArrayHandlers.ContainsKey(actionType))
+            if (!handlers.ContainsKey(actionType))
             {
-                objArrayHandlers.Add(actionType, handler);
+                handlers.Add(actionType, handler);
                 return;
             }
 
             throw new ActionHandlerRegistrationFailed("Handler for action type, " + actionType + ", already exists");
         }
 
-        private static IActionHandler CreateHandler(string _action_type)
+        private static IActionHandler CreateHandler(string actionType)
         {
             IActionHandler handler = null;
-            _action_type = _action_type.Trim();
+            actionType = actionType.Trim();
 
-            switch (_action_type)
+            switch (actionType)
             {
                 case CExeActionHandler.ACTION_TYPE:
                     handler = new CExeActionHandler();
