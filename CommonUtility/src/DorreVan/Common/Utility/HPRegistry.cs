@@ -70,7 +70,7 @@ namespace DorreVan.Common.Utility
             try
             {
                 Object oRetVal = GetRegData(registryKey, registryName);
-                valueExist = oRetVal == null ? false : true;
+                valueExist = oRetVal != null;
 
             }
             catch (Exception)

@@ -83,7 +83,7 @@ namespace nsRegistry
         {
             try
             {
-                string[] strKeyPath = SpiltRegPath(RegPath_p);
+                string[] strKeyPath = SplitRegPath(RegPath_p);
                 string strParentKeyPath = strKeyPath[0];
                 string strChildKeyPath = strKeyPath[1];
 
@@ -106,8 +106,7 @@ namespace nsRegistry
 
                 // Create a new Registry key using that handle
                 SafeHandle safeRegHandle = CreateSafeHandleFromCOMRegKey(regSubKeyHandle);
-                RegistryKey res = RegistryKey.FromHandle((Microsoft.Win32.SafeHandles.SafeRegistryHandle)safeRegHandle);
-                return res;
+                return RegistryKey.FromHandle((Microsoft.Win32.SafeHandles.SafeRegistryHandle)safeRegHandle);
             }
             catch
             {
@@ -116,7 +115,7 @@ namespace nsRegistry
         }
 
 
-        public string[] SpiltRegPath(string RegPath_p)
+        public string[] SplitRegPath(string RegPath_p)
         {
             string strParentKeyPath = RegPath_p.Substring(0, RegPath_p.LastIndexOf(@"\"));
             string strChildKeyPath = RegPath_p.Substring(RegPath_p.LastIndexOf(@"\") + 1, RegPath_p.Length - RegPath_p.LastIndexOf(@"\") - 1);
