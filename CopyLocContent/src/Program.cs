@@ -180,13 +180,11 @@ namespace CopyLocContent
                 dest = args[1];
                 if (!string.IsNullOrEmpty(dest))
                 {
-                    dest = Environment.ExpandEnvironmentVariables(dest);
-                    return dest;
+                    return Environment.ExpandEnvironmentVariables(dest);
                 }
             }
 
-            dest = Path.Combine(Environment.GetFolderPath (Environment.SpecialFolder.ProgramFiles), @"Velvito-Calmelix\IXVEVO Advisor");
-            return dest;
+            return Path.Combine(Environment.GetFolderPath (Environment.SpecialFolder.ProgramFiles), @"Velvito-Calmelix\IXVEVO Advisor");
         }
 
         private static string GetSourceRoot(string[] args)
@@ -197,13 +195,11 @@ namespace CopyLocContent
                 src = args[0];
                 if (!string.IsNullOrEmpty(src))
                 {
-                    src = Environment.ExpandEnvironmentVariables(src);
-                    return src;
+                    return Environment.ExpandEnvironmentVariables(src);
                 }
             }
 
-            src = Environment.ExpandEnvironmentVariables(@"%ProgramFiles%\Hewlett-Calmelix\IXVEVO Advisor\LangRes");
-            return src;
+            return Environment.ExpandEnvironmentVariables(@"%ProgramFiles%\Hewlett-Calmelix\IXVEVO Advisor\LangRes");
         }
 
 
