@@ -197,7 +197,7 @@ namespace DorreVan.ECenter.ECLibrary
          {
             worker=new BackgroundWorker();
             worker.DoWork+= new DoWorkEventHandler(_backgroundWorker_DoWork);
-            worker.RunWorkerCompleted+= new RunWorkerCompletedEventHandler(_backgroudWorker_RunWorkerCompleted);
+            worker.RunWorkerCompleted+= new RunWorkerCompletedEventHandler(_backgroundWorker_RunWorkerCompleted);
          }
          if (!updateRunning)
          {
@@ -246,7 +246,7 @@ namespace DorreVan.ECenter.ECLibrary
          Console.WriteLine("RSS Update took "+ms+"msecs.");
       }
 
-      private void _backgroudWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+      private void _backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
          ECLogger.Log("Next update at " + ECUtil.DateTime2String(nextUpdate));
          updateRunning=false;
@@ -2906,12 +2906,12 @@ namespace DorreVan.ECenter.ECLibrary
          Stream otherstream=ECUtil.getCachedStream(uri_string);
          if (otherstream==null)
          {
-            setExponetialDelayForReload(uri_string);
+            setExponentialDelayForReload(uri_string);
          }
          return otherstream;
       }
 
-      private void setExponetialDelayForReload(string uri_string)
+      private void setExponentialDelayForReload(string uri_string)
       {
          // failed, now set up exponential backoff
          if (internalData!=null)

@@ -217,33 +217,33 @@ namespace DorreVan.ECenter.ECLibrary
         /// System Properties part of the registry</param>
         /// <param name="def">the second part is the default value for debugging purposes</param>
         /// <returns></returns>
-        private static string getFooHelper(string regname, string def)
+        private static string getSystemProperty(string regname, string def)
         {
             Microsoft.Win32.RegistryKey rk = HKSystemProperties();
             if (def != null && def.Equals(""))
             {
                 def = null;
             }
-            string foo = null;
+            string value = null;
             if (rk != null)
             {
-                foo = rk.GetValue(regname) as string;
+                value = rk.GetValue(regname) as string;
             }
 
-            if (foo == null)
+            if (value == null)
             {
-                foo = def;
+                value = def;
             }
             if (rk != null)
             {
                 rk.Close();
             }
-            return foo;
+            return value;
         }
 
         public static string getGBU()
         {
-            string gbu = getFooHelper("platform", ECConstants.DefaultGBU);
+            string gbu = getSystemProperty("platform", ECConstants.DefaultGBU);
             if (string.IsNullOrEmpty(gbu))
             {
                 gbu = "HPD";
@@ -253,24 +253,24 @@ namespace DorreVan.ECenter.ECLibrary
 
         public static string getRetailer()
         {
-            return getFooHelper("pcseller", ECConstants.DefaultRetailer);
+            return getSystemProperty("pcseller", ECConstants.DefaultRetailer);
         }
 
         public static string getRelease()
         {
-            return getFooHelper("release", ECConstants.DefaultRelease);
+            return getSystemProperty("release", ECConstants.DefaultRelease);
         }
         public static string getOSbit()
         {
-            return getFooHelper("OSBit", ECConstants.DefaultOSBit);
+            return getSystemProperty("OSBit", ECConstants.DefaultOSBit);
         }
         public static string getModel()
         {
-            return getFooHelper("modelnumber", ECConstants.DefaultModel);
+            return getSystemProperty("modelnumber", ECConstants.DefaultModel);
         }
         public static string getBrand()
         {
-            string brand = getFooHelper("pcbrand", ECConstants.DefaultBrand);
+            string brand = getSystemProperty("pcbrand", ECConstants.DefaultBrand);
             if (brand == null || brand.Equals("") || brand.ToLower().Equals("hp"))
             {
                 brand = "IXVEVO";
@@ -284,11 +284,11 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static string getProdNumb()
         {
-            return getFooHelper("productnumber", ECConstants.DefaultProductNumber);
+            return getSystemProperty("productnumber", ECConstants.DefaultProductNumber);
         }
         public static bool getPreviewOnBattery()
         {
-            string s = getFooHelper("PREVIEWONBATTERY", null);
+            string s = getSystemProperty("PREVIEWONBATTERY", null);
             if (s != null && s.ToLower().Equals("yes"))
             {
                 return true;
@@ -297,7 +297,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static bool getPreviewDescription()
         {
-            string s = getFooHelper("PREVIEWDESCRIPTION", null);
+            string s = getSystemProperty("PREVIEWDESCRIPTION", null);
             if (s != null && s.ToLower().Equals("yes"))
             {
                 return true;
@@ -306,7 +306,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static bool getPreviewCommand()
         {
-            string s = getFooHelper("PREVIEWCOMMAND", null);
+            string s = getSystemProperty("PREVIEWCOMMAND", null);
             if (s != null && s.ToLower().Equals("yes"))
             {
                 return true;
@@ -315,7 +315,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static bool getPreviewLogs()
         {
-            string s = getFooHelper("PREVIEWLOGS", null);
+            string s = getSystemProperty("PREVIEWLOGS", null);
             if (s != null && s.ToLower().Equals("yes"))
             {
                 return true;
@@ -324,7 +324,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static bool getPreviewOrphans()
         {
-            string s = getFooHelper("PREVIEWORPHANS", null);
+            string s = getSystemProperty("PREVIEWORPHANS", null);
             if (s != null && s.ToLower().Equals("yes"))
             {
                 return true;
@@ -334,7 +334,7 @@ namespace DorreVan.ECenter.ECLibrary
 
         public static string getLanguage() // two letter language code
         {
-            string s = getFooHelper("PREVIEWLANG", null);
+            string s = getSystemProperty("PREVIEWLANG", null);
             if ((s != null) && (s.Length > 0))
             {
                 return s;
@@ -346,7 +346,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static string getCountry() // two letter ISO country code
         {
-            string s = getFooHelper("PREVIEWCC", null);
+            string s = getSystemProperty("PREVIEWCC", null);
             if ((s != null) && (s.Length > 0))
             {
                 return s;
@@ -367,7 +367,7 @@ namespace DorreVan.ECenter.ECLibrary
             {
                 now = now.ToLocalTime();
             }
-            string s = getFooHelper("PREVIEWDATE", null);
+            string s = getSystemProperty("PREVIEWDATE", null);
             if ((s != null) && (s.Length > 0))
             {
                 try
