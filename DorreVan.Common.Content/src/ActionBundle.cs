@@ -189,7 +189,7 @@ namespace DorreVan.Common.Content
         /// <param name="writer"></param>
         public void WriteXml(XmlWriter writer)
         {
-            // Writes the four child elements in the order OriginalCode reads them, with the title
+            // Writes the four child elements in the order ReadStrict reads them, with the title
             // as CDATA so markup characters in it pass through unescaped. Both action and param
             // must be set, because their ActionType and runtime type are used directly.
             writer.WriteStartElement("title");
@@ -231,7 +231,7 @@ namespace DorreVan.Common.Content
 
             if (Properties.Settings.Default.SupressExceptions)
             {
-                OriginalCode(reader);
+                ReadStrict(reader);
             }
             else
             {
@@ -279,11 +279,9 @@ namespace DorreVan.Common.Content
                 }
                 catch (Exception ex)
                 {
-                    string msg = String.Empty;
-
                     // The log message names the node the reader stopped on, plus its value when it
                     // has one.
-                    msg = reader.Name;
+                    string msg = reader.Name;
 
                     if (reader.HasValue)
                         msg += " " + reader.Value;
@@ -414,7 +412,7 @@ namespace DorreVan.Common.Content
         /// ReadStartElement. The final Read moves past the bundle's end tag so the caller's reader
         /// continues after it.
         /// </summary>
-        private void OriginalCode(XmlReader reader)
+        private void ReadStrict(XmlReader reader)
         {
             reader.Read();
 
