@@ -66,8 +66,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
@@ -85,8 +85,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
@@ -104,8 +104,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
@@ -123,8 +123,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
@@ -161,8 +161,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
@@ -180,8 +180,8 @@ namespace DorreVan.Common.Messaging.Clients
 				}
 				catch( Exception ex )
 				{
-					bool rt = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
-					if( rt )
+					bool rethrow = Log.HandleException( ex,MethodBase.GetCurrentMethod().DeclaringType );
+					if( rethrow )
 					{
 						throw ;
 					}
