@@ -100,7 +100,7 @@ namespace DorreVan.Common.Messaging.Clients
                 m_Watch.EnableRaisingEvents = true;
 
                 //force contents file to be read in case we missed an event
-                OnFileChanged(null, new FileSystemEventArgs(WatcherChangeTypes.Changed, m_Path, "Contents.dat"));
+                OnFileChanged(null, new FileSystemEventArgs(WatcherChangeTypes.Changed, m_Path, m_ContentsFile));
             }
         }
 
@@ -235,7 +235,7 @@ namespace DorreVan.Common.Messaging.Clients
                         found=true;
                     }          
                 }
-                if(found!=true)
+                if(!found)
                 {
                     RulesEngineLib.Content con = (RulesEngineLib.Content)col[i];
                     delClsIDs +=con.PackageID;
@@ -275,7 +275,7 @@ namespace DorreVan.Common.Messaging.Clients
                 {
                     UniversalLauncher.Instance.Launch(new[] { Path.Combine(m_Path, "HPWUCli.exe"), "/download" }, true, -1);
                     SynchMessages();
-                    OnFileChanged(null, new FileSystemEventArgs(WatcherChangeTypes.Changed, m_Path, "Contents.dat"));
+                    OnFileChanged(null, new FileSystemEventArgs(WatcherChangeTypes.Changed, m_Path, m_ContentsFile));
                 }
             
         }
@@ -372,10 +372,10 @@ namespace DorreVan.Common.Messaging.Clients
  
             for (int i = 0; i < lst.Count; i++)
             {
-                if(!msgList.Contains((Message)lst[i]))
+                if(!msgList.Contains(lst[i]))
                 {
                     //no way to just send list of IDs with this interface
-                    msgListnew.Add((Message)lst[i]);
+                    msgListnew.Add(lst[i]);
 
                 }
             }
