@@ -52,7 +52,7 @@ namespace DorreVan.Common.Messaging.Interface
     }
 
     /// <summary>What the server's scheduler asks of the store.</summary>
-    public interface IScheduleingService
+    public interface ISchedulingService
     {
         void Lock();
 

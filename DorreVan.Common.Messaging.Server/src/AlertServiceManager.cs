@@ -16,7 +16,7 @@ namespace DorreVan.Common.Messaging.Server
             {
                 if (alertService == null)
                 {
-                    alertService = new AlertSericeImpl();
+                    alertService = new AlertServiceImpl();
                 }
                 return alertService;
             }

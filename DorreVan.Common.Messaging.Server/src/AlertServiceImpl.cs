@@ -23,7 +23,7 @@ using System.Text.RegularExpressions;
 
 namespace DorreVan.Common.Messaging.Server
 {
-    internal class AlertSericeImpl : IMessagingServer,IScheduleingService
+    internal class AlertServiceImpl : IMessagingServer,ISchedulingService
     {
         #region Constants
 
@@ -95,7 +95,7 @@ namespace DorreVan.Common.Messaging.Server
 		#region Constructors
 
         // Constructor
-        public AlertSericeImpl()
+        public AlertServiceImpl()
         {
             String provider;
             String dbPath;
@@ -329,13 +329,13 @@ namespace DorreVan.Common.Messaging.Server
         }
        
         
-        public override void DisConnect(String CientID)
+        public override void DisConnect(String ClientID)
         {
             // Unregister the client with the event dispatcher
-            m_eventDispatcher.unregisterClientSession(CientID);
+            m_eventDispatcher.unregisterClientSession(ClientID);
 
             // Remove the Client from the Connected clients List
-            m_ConnectedClients.Remove(CientID);
+            m_ConnectedClients.Remove(ClientID);
         }
 
         public override void SubscribeForEvents(String ClientID, MessageFilter MsgFilter, MessageAlert CallBack)

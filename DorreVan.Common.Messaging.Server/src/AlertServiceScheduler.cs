@@ -13,14 +13,14 @@ namespace DorreVan.Common.Messaging.Server
     {
         private static readonly TimeSpan FirstPoll = new TimeSpan(0, 0, 40);
 
-        private readonly IScheduleingService service;
+        private readonly ISchedulingService service;
         private readonly ServiceErrorHandler errorHandler;
         private readonly object sync = new object();
         private Thread thread;
         private bool stopping;
         private bool changed;
 
-        public AlertServiceScheduler(IScheduleingService service, ServiceErrorHandler errorHandler)
+        public AlertServiceScheduler(ISchedulingService service, ServiceErrorHandler errorHandler)
         {
             this.service = service;
             this.errorHandler = errorHandler;
