@@ -270,7 +270,7 @@ namespace DorreVan.Tests
         [Fact]
         public void PillarContent_AnswersDottedKeysFromThePillarsFile()
         {
-            IPillarContent alerts = new PillarContent(RepoFolder("012_DorreVanPCAlertsWindows/Pillars/PCAlerts"));
+            IPillarContent alerts = new PillarContent(RepoFolder("DorreVan.PCAlerts/Pillars/PCAlerts"));
             Assert.Equal("Alerts", alerts.GetNodeValue("Pillar.Title"));
             Assert.Equal("You have no alerts.", alerts.GetNodeValue("Messages.NoAlerts"));
             Assert.Equal("You have no offers.", alerts.GetNodeValue("Messages.NoAlerts.Offers"));

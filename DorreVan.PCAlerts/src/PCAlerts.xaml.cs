@@ -159,7 +159,7 @@ namespace DorreVan.PCAlerts.Windows
                     case "slinkyCriticalAlertsListBox":
                         {
                             criticalAlertsContentControl.Visibility = Visibility.Visible;
-                            frame = (Frame)getVChild(criticalAlertsContentControl, "FrameOfferDescription");
+                            frame = (Frame)getVisualChild(criticalAlertsContentControl, "FrameOfferDescription");
                             if (frame != null)
                             {
                                 frame.Source = null;
@@ -181,7 +181,7 @@ namespace DorreVan.PCAlerts.Windows
                     case "slinkyRecommendedAlertsListBox":
                         {
                             recommendedAlertsContentControl.Visibility = Visibility.Visible;
-                            frame = (Frame)getVChild(recommendedAlertsContentControl, "FrameOfferDescription");
+                            frame = (Frame)getVisualChild(recommendedAlertsContentControl, "FrameOfferDescription");
                             if (frame != null)
                             {
                                 frame.Source = null;
@@ -207,7 +207,7 @@ namespace DorreVan.PCAlerts.Windows
                     case "slinkyCoolOffersListBox":
                         {
                             coolOffersContentControl.Visibility = Visibility.Visible;
-                            frame = (Frame)getVChild(coolOffersContentControl, "FrameOfferDescription");
+                            frame = (Frame)getVisualChild(coolOffersContentControl, "FrameOfferDescription");
                             if (frame != null)
                             {
                                 frame.Source = null;
@@ -288,7 +288,7 @@ namespace DorreVan.PCAlerts.Windows
             }
         }
 
-        private DependencyObject getVChild(DependencyObject ob, string name)
+        private DependencyObject getVisualChild(DependencyObject ob, string name)
         {
             var dob = ob as FrameworkElement;
             if (dob != null && dob.Name == name)
@@ -301,7 +301,7 @@ namespace DorreVan.PCAlerts.Windows
             {
                 DependencyObject current = VisualTreeHelper.GetChild(ob, i);
 
-                var ch = getVChild(current, name);
+                var ch = getVisualChild(current, name);
 
                 if (ch != null) return ch;
             }
@@ -376,7 +376,7 @@ namespace DorreVan.PCAlerts.Windows
             if ((batchList != null) && (batchList.Count > 0))
             {
                 Converters converter = new Converters();
-                _mainFrame.AdvisorMessageBox.AdvisorMessageBoxCallback = OnBatchUpdateConfimMessageBoxClosed;
+                _mainFrame.AdvisorMessageBox.AdvisorMessageBoxCallback = OnBatchUpdateConfirmMessageBoxClosed;
                 _mainFrame.AdvisorMessageBox.AdvisorMessageBoxButton = AdvisorMessageBoxButton.None;
                 _mainFrame.AdvisorMessageBox.AdvisorMessageBoxImage = AdvisorMessageBoxImage.None;
                 _mainFrame.AdvisorMessageBox.Title = converter.ContentConverter.Convert(null, null, "BatchUpdate.Confirmation.Caption", null).ToString();
@@ -389,7 +389,7 @@ namespace DorreVan.PCAlerts.Windows
             }
         }
 
-        private void OnBatchUpdateConfimMessageBoxClosed(AdvisorMessageBoxResult result)
+        private void OnBatchUpdateConfirmMessageBoxClosed(AdvisorMessageBoxResult result)
         {
             if (result == AdvisorMessageBoxResult.OK)
             {
@@ -489,7 +489,7 @@ namespace DorreVan.PCAlerts.Windows
                 }
             }
         }
-        protected void OnContenxtMenuPreviewMouseUp(object sender, MouseButtonEventArgs e)
+        protected void OnContextMenuPreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             FrameworkElement contextMenuItem = (FrameworkElement)e.OriginalSource;
             Message message = null;
