@@ -94,8 +94,7 @@ namespace IXVEVO.DALRITO.DorreVan.Utility
                 // A successful launch leaves ExitInfo as an empty string, not null.
                 ExitInfo = "";
 
-                ULWorkflowManager workflowMgr = new ULWorkflowManager();
-                workflowMgr.ExecuteWorkflow(ref commandData);
+                new ULWorkflowManager().ExecuteWorkflow(ref commandData);
             }
             else
             {
@@ -130,8 +129,7 @@ namespace IXVEVO.DALRITO.DorreVan.Utility
 
                 try
                 {
-                    ULWorkflowManager workflowMgr = new ULWorkflowManager();
-                    workflowMgr.ExecuteWorkflow(ref commandData);
+                    new ULWorkflowManager().ExecuteWorkflow(ref commandData);
                 }
                 finally
                 {
