@@ -61,19 +61,19 @@ namespace UpdateAdvisor
             start.RedirectStandardOutput = true;
             start.UseShellExecute = false;
 
-            Process httpPLFGetProcess = Process.Start(start);
+            Process process = Process.Start(start);
 
             // if the process fails to run, skip it.
-            if (httpPLFGetProcess == null)
+            if (process == null)
             {
                 return;
             }
 
             if (!runSilent)
             {
-                Console.WriteLine(httpPLFGetProcess.StandardOutput.ReadToEnd());
+                Console.WriteLine(process.StandardOutput.ReadToEnd());
             }
-            httpPLFGetProcess.WaitForExit();
+            process.WaitForExit();
         }
 
         private static void LaunchSetup(bool runSilent)
@@ -89,24 +89,24 @@ namespace UpdateAdvisor
             start.RedirectStandardOutput = true;
             start.UseShellExecute = false;
 
-            Process httpPLFGetProcess = Process.Start(start);
+            Process process = Process.Start(start);
 
             // if the process fails to run, skip it.
-            if (httpPLFGetProcess == null)
+            if (process == null)
             {
                 return;
             }
 
             if (!runSilent)
             {
-                Console.WriteLine(httpPLFGetProcess.StandardOutput.ReadToEnd());
+                Console.WriteLine(process.StandardOutput.ReadToEnd());
             }
-            httpPLFGetProcess.WaitForExit();
+            process.WaitForExit();
 
             // a setup that fails fails the update
-            if (httpPLFGetProcess.ExitCode != 0)
+            if (process.ExitCode != 0)
             {
-                throw new Exception("setup.exe exited with code " + httpPLFGetProcess.ExitCode);
+                throw new Exception("setup.exe exited with code " + process.ExitCode);
             }
         }
 
@@ -133,19 +133,19 @@ namespace UpdateAdvisor
             start.RedirectStandardOutput = true;
             start.UseShellExecute = false;
 
-            Process httpPLFGetProcess = Process.Start(start);
+            Process process = Process.Start(start);
 
             // if the process fails to run, skip it.
-            if (httpPLFGetProcess == null)
+            if (process == null)
             {
                 return;
             }
 
             if (!runSilent)
             {
-                Console.WriteLine(httpPLFGetProcess.StandardOutput.ReadToEnd());
+                Console.WriteLine(process.StandardOutput.ReadToEnd());
             }
-            httpPLFGetProcess.WaitForExit();
+            process.WaitForExit();
         }
     }
 }
