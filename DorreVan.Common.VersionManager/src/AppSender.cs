@@ -107,13 +107,11 @@ namespace DorreVan.Common.VersionManager
 		{
 		}
 
-		public bool SendMessageToMailSlot( string _message) 
+		public bool SendMessageToMailSlot( string message) 
 		{
-			IntPtr h=IntPtr.Zero ;
-
 			// Write access with OPEN_EXISTING makes this a mailslot client, which can only open a
 			// slot a server has already created.
-			h=CreateFile(nameMailSlot,
+			IntPtr h=CreateFile(nameMailSlot,
 				(uint)DESIRED_ACCESS.GENERIC_WRITE,
 				(uint)SHARE_MODE.FILE_SHARE_READ,
 				IntPtr.Zero,
@@ -130,7 +128,7 @@ namespace DorreVan.Common.VersionManager
 
 			// Encoding.Unicode is UTF-16 little-endian, so "hi" becomes 4 bytes; the receiver has
 			// to decode with the same encoding.
-			byte[] outBuf = Encoding.Unicode.GetBytes( _message) ;
+			byte[] outBuf = Encoding.Unicode.GetBytes( message) ;
 			uint dwBytesWritten = 0 ;
 			// Each successful WriteFile delivers one whole message to the mailslot.
 			if (!WriteFile(h, outBuf , (uint)outBuf.Length, out dwBytesWritten, IntPtr.Zero))

@@ -3,9 +3,6 @@
  * bitwise.
  */
 using System;
-using System.Diagnostics;
-
-using static System.Diagnostics.Trace;
 
 namespace DorreVan.Common.VersionManager
 {
