@@ -261,8 +261,7 @@ namespace DorreVan.Common.SystemStatus
                 filter.SetFilterMsgProperty(Message.BATCHUPDATEABLE, eBatchUpdateble.eYes);
                 filter.Store = Enum_Store.eActive;
 
-                MessageList msgList = m_msgServer.GetMessages(m_msgClientId, filter);
-                return msgList;
+                return m_msgServer.GetMessages(m_msgClientId, filter);
             }
             catch (ASReadException e)
             {

@@ -549,8 +549,7 @@ namespace DorreVan.PCAlerts.Windows
         {
             get
             {
-                IList<PillarPreferences> prefGroups = new List<PillarPreferences>();
-                return prefGroups;
+                return new List<PillarPreferences>();
             }
         }
 

@@ -2890,8 +2890,7 @@ namespace DorreVan.ECenter.ECLibrary
                   // Success, clear failures
                   internalData.clrUrlFailure(uri_string);
                   // save in public download folder where ECUtil::putcache can find it
-                  Stream putstream = ECUtil.putcache(uri_string,stream);
-                  return putstream;
+                  return ECUtil.putcache(uri_string,stream);
                }
             }
          }

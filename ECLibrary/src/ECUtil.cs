@@ -142,8 +142,7 @@ namespace DorreVan.ECenter.ECLibrary
             }
 
             // RFC-3339 2008-03-07T17:20:00-08:00 format
-            string s = utc.ToString("yyyy-MM-dd'T'HH:mm:sszzz");
-            return s;
+            return utc.ToString("yyyy-MM-dd'T'HH:mm:sszzz");
         }
 
         public static DateTime String2DateTime(string s)
@@ -279,8 +278,7 @@ namespace DorreVan.ECenter.ECLibrary
         }
         public static string getVersion()
         {
-            string version = DorreVanInfo.GetInstance().Version;
-            return version;
+            return DorreVanInfo.GetInstance().Version;
         }
         public static string getProdNumb()
         {

@@ -119,8 +119,7 @@ namespace nsRegistry
         {
             string strParentKeyPath = RegPath_p.Substring(0, RegPath_p.LastIndexOf(@"\"));
             string strChildKeyPath = RegPath_p.Substring(RegPath_p.LastIndexOf(@"\") + 1, RegPath_p.Length - RegPath_p.LastIndexOf(@"\") - 1);
-            string[] strkey = { strParentKeyPath, strChildKeyPath };
-            return strkey;
+            return new string[] { strParentKeyPath, strChildKeyPath };
         }
 
         private static FieldInfo MetFieldInfo()
@@ -317,8 +316,7 @@ namespace nsRegistry
         public Microsoft.Win32.RegistryKey MetCreateSubKey(string strParentKeyPath_p, string strSubKeyName_p)
         {
             Microsoft.Win32.RegistryKey regKey = MetOpenKey(strParentKeyPath_p);
-            Microsoft.Win32.RegistryKey SubRegKey = regKey.CreateSubKey(strSubKeyName_p);
-            return SubRegKey;
+            return regKey.CreateSubKey(strSubKeyName_p);
         }
 
         /// <summary>
