@@ -159,15 +159,15 @@ namespace DorreVan.Common.SystemStatus
             try
             {
                 IS_ERROR_CODES errorCode;
-                IS_STATUS_CODES ProperyValue;
+                IS_STATUS_CODES propertyValue;
 
-                errorCode = SecurityApplication.GetSymantecProperty(symantecServer, (IS_STATUS_COMMANDS)515, out ProperyValue);
+                errorCode = SecurityApplication.GetSymantecProperty(symantecServer, (IS_STATUS_COMMANDS)515, out propertyValue);
 
                     if (errorCode == IS_ERROR_CODES.SYM_OK)
                         return true;
 
                 // The first check returned an error, try the second property.
-                errorCode = SecurityApplication.GetSymantecProperty(symantecServer, (IS_STATUS_COMMANDS)522, out ProperyValue);
+                errorCode = SecurityApplication.GetSymantecProperty(symantecServer, (IS_STATUS_COMMANDS)522, out propertyValue);
 
                     if (errorCode == IS_ERROR_CODES.SYM_OK)
                         return true;
