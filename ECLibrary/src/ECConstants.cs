@@ -20,8 +20,8 @@ namespace DorreVan.ECenter.ECLibrary
         public static string ECForYouFile = System.IO.Path.Combine(DorreVan.Common.Utility.HPCultureInfo.appDataFolder, "ECForYou.xml");
         public static int default_MaximumLogFileSize = 1048576;
 
-        public static string DelimeterString = " ";
-        public static char[] DelimeterSplit = new char[] { ' ', ',' };
+        public static string DelimiterString = " ";
+        public static char[] DelimiterSplit = new char[] { ' ', ',' };
         public static char[] CommaSplit = new char[] { ',' };
         public static int WebRequestTimeout = 6000;
 
@@ -63,7 +63,7 @@ namespace DorreVan.ECenter.ECLibrary
 
         //Cached data max size and age
         public static TimeSpan MaxCachedDataAge = new TimeSpan(90, 0, 0, 0); //90 days
-        public static long MaxChachedDataSize = 1024 * 1024 * 100; //100M
+        public static long MaxCachedDataSize = 1024 * 1024 * 100; //100M
         public static int CacheCheckInterval = 1000 * 60 * 60 * 24;  //1 day
 
         public static string HPRedirectHostURL = "http://redirect.example/redirect?targetUrl=";

@@ -1487,7 +1487,7 @@ namespace DorreVan.ECenter.ECLibrary
                string tmp=readRSSItemAttribValue(feed.ChildNodes[k],"gbu");
                if (tmp!=null)
                {
-                  List<string> gbus=new List<string>(tmp.Split(ECConstants.DelimeterSplit));
+                  List<string> gbus=new List<string>(tmp.Split(ECConstants.DelimiterSplit));
                   if (!gbus.Contains(gbu))
                   {
                      // mismatch - go to next node
@@ -1497,7 +1497,7 @@ namespace DorreVan.ECenter.ECLibrary
                tmp=readRSSItemAttribValue(feed.ChildNodes[k],"brand");
                if (tmp!=null)
                {
-                  List<string> brands=new List<string>(tmp.Split(ECConstants.DelimeterSplit));
+                  List<string> brands=new List<string>(tmp.Split(ECConstants.DelimiterSplit));
                   if (!brands.Contains(brand))
                   {
                      // mismatch - go to next node
@@ -1507,7 +1507,7 @@ namespace DorreVan.ECenter.ECLibrary
                tmp=readRSSItemAttribValue(feed.ChildNodes[k],"retailer");
                if (tmp!=null)
                {
-                  List<string> retailers=new List<string>(tmp.Split(ECConstants.DelimeterSplit));
+                  List<string> retailers=new List<string>(tmp.Split(ECConstants.DelimiterSplit));
                   if (!retailers.Contains(retailer))
                   {
                      // mismatch - go to next node
@@ -1517,7 +1517,7 @@ namespace DorreVan.ECenter.ECLibrary
                tmp=readRSSItemAttribValue(feed.ChildNodes[k],"release");
                if (tmp!=null)
                {
-                  List<string> releases=new List<string>(tmp.Split(ECConstants.DelimeterSplit));
+                  List<string> releases=new List<string>(tmp.Split(ECConstants.DelimiterSplit));
                   if (!releases.Contains(release))
                   {
                      // mismatch - go to next node
@@ -1527,7 +1527,7 @@ namespace DorreVan.ECenter.ECLibrary
                tmp=readRSSItemAttribValue(feed.ChildNodes[k],"model");
                if (tmp!=null)
                {
-                  List<string> models=new List<string>(tmp.Split(ECConstants.DelimeterSplit));
+                  List<string> models=new List<string>(tmp.Split(ECConstants.DelimiterSplit));
                   if (!models.Contains(model))
                   {
                      // mismatch - go to next node
@@ -1593,7 +1593,7 @@ namespace DorreVan.ECenter.ECLibrary
                }
                else
                {
-                  total+=ECConstants.DelimeterString+feed.ChildNodes[k].InnerText;
+                  total+=ECConstants.DelimiterString+feed.ChildNodes[k].InnerText;
                }
             }
          }
@@ -1672,7 +1672,7 @@ namespace DorreVan.ECenter.ECLibrary
                }
                else
                {
-                  nodeAggregateValue+=ECConstants.DelimeterString+nodeValue;
+                  nodeAggregateValue+=ECConstants.DelimiterString+nodeValue;
                }
             }
          }
@@ -1680,7 +1680,7 @@ namespace DorreVan.ECenter.ECLibrary
          {
             return false;
          }
-         string [] assertedValues=nodeAggregateValue.Split(ECConstants.DelimeterSplit);
+         string [] assertedValues=nodeAggregateValue.Split(ECConstants.DelimiterSplit);
          foreach (string assertedValue in assertedValues)
          {
             if (assertedValue.Trim().ToLower().Equals(value.Trim().ToLower()))
@@ -1713,7 +1713,7 @@ namespace DorreVan.ECenter.ECLibrary
                }
                else
                {
-                  nodevalue+=ECConstants.DelimeterString+nodeValue;
+                  nodevalue+=ECConstants.DelimiterString+nodeValue;
                }
             }
          }
@@ -1721,7 +1721,7 @@ namespace DorreVan.ECenter.ECLibrary
          {
             return false;
          }
-         string [] values=nodevalue.Split(ECConstants.DelimeterSplit);
+         string [] values=nodevalue.Split(ECConstants.DelimiterSplit);
          bool assertsMatch=false;
          for (int child=0;child<values.Length;child++)
          {
@@ -1949,7 +1949,7 @@ namespace DorreVan.ECenter.ECLibrary
                exp.Add(new ECAction(null,exp.Guid,ECAction.ActionKind.None));
             }
             // now update categories
-            foreach (string iid in categories.Split(ECConstants.DelimeterSplit))
+            foreach (string iid in categories.Split(ECConstants.DelimiterSplit))
             {
                ECCategory cat=find(iid);
                if (cat==null)
@@ -2328,7 +2328,7 @@ namespace DorreVan.ECenter.ECLibrary
 
                // now update categories
                string categories=readRSSItemCSV(feed,"category");
-               foreach (string iid in categories.Split(ECConstants.DelimeterSplit))
+               foreach (string iid in categories.Split(ECConstants.DelimiterSplit))
                {
                   ECCategory cat=find(iid);
                   if (cat==null)
@@ -2773,7 +2773,7 @@ namespace DorreVan.ECenter.ECLibrary
          else
          {
             // both built from original regstring, use quote to find halves
-            args=arg.Split(ECConstants.DelimeterSplit);
+            args=arg.Split(ECConstants.DelimiterSplit);
             fullfile=args[0];
          }
          int iconnum=0;

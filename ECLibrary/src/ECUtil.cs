@@ -454,7 +454,7 @@ namespace DorreVan.ECenter.ECLibrary
                 }
 
                 // if we are over, clean up files by last date
-                if (ECConstants.MaxChachedDataSize < filetotal)
+                if (ECConstants.MaxCachedDataSize < filetotal)
                 {
                     di.Refresh(); // gurantee's we have oldest information
 
@@ -471,7 +471,7 @@ namespace DorreVan.ECenter.ECLibrary
                     dc = null;
 
                     // keep removing/deleting files until we get below max size
-                    while (ECConstants.MaxChachedDataSize < filetotal && filelist.ContainsSomething())
+                    while (ECConstants.MaxCachedDataSize < filetotal && filelist.ContainsSomething())
                     {
                         try
                         {
