@@ -84,7 +84,7 @@ namespace RulesEngineLib
         /// <summary>
         /// Unadvises every sink and releases the connection point (Dispose calls it).
         /// </summary>
-        private new void Finalize()
+        private void Finalize()
         {
             lock (this)
             {
