@@ -389,16 +389,16 @@ namespace AES_MHT_Parser
         {
             string substr = "", strSplit = "";
 
-            string s = "<TD>";
-            string s1 = "</TD>";
-            string s2 = "<br>";
+            string cellStart = "<TD>";
+            string cellEnd = "</TD>";
+            string lineBreak = "<br>";
             int myIndex = 0, myIndex1 = 0;
             int result = 4;
             string[] arrString = new string[0];
 
-            MatchCollection MyCollection = Regex.Matches(str, s, RegexOptions.IgnoreCase);
+            MatchCollection MyCollection = Regex.Matches(str, cellStart, RegexOptions.IgnoreCase);
 
-            MatchCollection MyCollection1 = Regex.Matches(str, s1, RegexOptions.IgnoreCase);
+            MatchCollection MyCollection1 = Regex.Matches(str, cellEnd, RegexOptions.IgnoreCase);
 
             if (MyCollection.Count > 0)
             {
@@ -409,15 +409,15 @@ namespace AES_MHT_Parser
             {
                 myIndex1 = MyCollection1[0].Index; // end of match
                 substr = str.Substring(myIndex + result, myIndex1 - myIndex - result);
-                if (substr.Contains(s2))
+                if (substr.Contains(lineBreak))
                 {
-                    substr = substr.Remove(substr.IndexOf(s2), s2.Length);
+                    substr = substr.Remove(substr.IndexOf(lineBreak), lineBreak.Length);
                 }
                 return substr;
             }
             else
             {
-                MyCollection1 = Regex.Matches(str, s1);
+                MyCollection1 = Regex.Matches(str, cellEnd);
                 int j = 1;
                 string str_1 = "";
                 while (MyCollection1.Count == 0)
@@ -433,11 +433,11 @@ namespace AES_MHT_Parser
                     j++;
 
                     str = str_1;
-                    MyCollection1 = Regex.Matches(str, s1);
+                    MyCollection1 = Regex.Matches(str, cellEnd);
                     if (MyCollection1.Count > 0)
                     {
                         Array.Resize(ref arrString, arrString.Length + 1);
-                        arrString[arrString.Length - 1] = str.Substring(0, str.IndexOf(s1)).TrimStart();
+                        arrString[arrString.Length - 1] = str.Substring(0, str.IndexOf(cellEnd)).TrimStart();
                     }
                 }
             }
@@ -445,20 +445,20 @@ namespace AES_MHT_Parser
             {
                 if (heading == strDeliverables)
                 {
-                    if (strpart.ToLower().Contains(s2))
+                    if (strpart.ToLower().Contains(lineBreak))
                     {
-                        strSplit = strpart.Remove(strpart.ToLower().IndexOf(s2), 4);
+                        strSplit = strpart.Remove(strpart.ToLower().IndexOf(lineBreak), lineBreak.Length);
 
                         strSplit = strSplit.Remove(strSplit.IndexOf("="), 1);
 
-                        if (strSplit.Contains(s))
+                        if (strSplit.Contains(cellStart))
                         {
-                            strSplit = strSplit.Remove(strSplit.IndexOf(s), 4);
+                            strSplit = strSplit.Remove(strSplit.IndexOf(cellStart), cellStart.Length);
                         }
                     }
-                    else if (strpart.Contains(s))
+                    else if (strpart.Contains(cellStart))
                     {
-                        strSplit = strpart.Remove(strpart.IndexOf(s), 4);
+                        strSplit = strpart.Remove(strpart.IndexOf(cellStart), cellStart.Length);
                     }
                     else if (strpart.Contains("="))
                     {
@@ -475,9 +475,9 @@ namespace AES_MHT_Parser
                     {
                         strSplit = strpart.Remove(strpart.IndexOf("="), 1);
 
-                        if (strSplit.Contains(s))
+                        if (strSplit.Contains(cellStart))
                         {
-                            strSplit = strSplit.Remove(strSplit.IndexOf(s), 4);
+                            strSplit = strSplit.Remove(strSplit.IndexOf(cellStart), cellStart.Length);
                         }
                     }
                     else
