@@ -167,7 +167,7 @@ namespace DorreVan.Common.SystemStatus
       oResult = null;
       Guid mSertifiGuid = new Guid("{01D240BD-3AC3-4BA8-97CC-05ECDA98F47B}");
 
-      int aux0;
+      int errorCode;
 
       if (symantecServer == null)
       {
@@ -175,11 +175,11 @@ namespace DorreVan.Common.SystemStatus
       }
 
       symantecServer.StatusRequest((int)isStatusCommand, aux1, aux2, ref mSertifiGuid,
-                                    out oResult, out aux0);
+                                    out oResult, out errorCode);
 
       // The server reports success through the out int, not through a return value; every caller
       // treats zero as success.
-      rc = (IS_ERROR_CODES)aux0;
+      rc = (IS_ERROR_CODES)errorCode;
 
       return rc;
     }
